@@ -1,0 +1,25 @@
+using Solribex.Mathematics.Model.Geometry.DoublePrecision;
+
+namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao.Utils
+{
+    /// <summary>
+    /// Point entry for spatial indexing that carries a numeric id alongside its position.
+    /// </summary>
+    public class KdTreePonitElement : Point2DIndexable
+    {
+        /// <summary>
+        /// Stored here only; nothing in this type exposes the position.
+        /// </summary>
+        private Point2D position;
+        private UInt32 id;
+
+        public KdTreePonitElement(Point2D position, UInt32 id)
+        {
+            this.position = position;
+            this.id = id;
+        }
+
+        public UInt32 ID => id;
+    }
+
+}
