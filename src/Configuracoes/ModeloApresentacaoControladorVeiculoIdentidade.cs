@@ -9,7 +9,6 @@ using Solribex.Maquina.Cadastro.ServicoAplicacao.DominioControlador.ModuloNavega
 using Solribex.Maquina.Cadastro.ServicoAplicacao.DominioDispositivo.ModuloBase.Dispositivos;
 using Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao.Cadastro;
 using Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao.Controladores;
-using Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao.Cadastro.ModuloVeiculoGuia.Controladores;
 using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo;
 using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo.Dados;
 using Solribex.Presentation.View;

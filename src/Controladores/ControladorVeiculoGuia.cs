@@ -28,8 +28,9 @@ public class ControladorVeiculoGuia
         ControlLinhasVeiculo controlLinhas,
         ControlBoraduraVeiculo controlBordadura,
         ControlRealinhar controlRealinhar,
-        ControlBandeira controlBandeira)
-        : base(bus, synchronizationContext, controlLinhas, controlBordadura, controlRealinhar, controlBandeira)
+        ControlBandeira controlBandeira,
+        ControlCheckpoint? controlCheckpoint = null)
+        : base(bus, synchronizationContext, controlLinhas, controlBordadura, controlRealinhar, controlBandeira, controlCheckpoint)
     {
         this.openShapeFileDialog = openShapeFileDialog;
 

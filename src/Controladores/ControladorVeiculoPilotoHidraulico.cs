@@ -24,7 +24,8 @@ public class ControladorVeiculoPilotoHidraulico : ModeloControladorVeiculoGeneri
         ControlLinhasVeiculo controlLinhas, 
         ControlBoraduraVeiculo controlBordadura, 
         ControlRealinhar controlRealinhar, 
-        ControlBandeira controlBandeira
+        ControlBandeira controlBandeira,
+        ControlCheckpoint? controlCheckpoint = null
     ) : base
     (
         bus,
@@ -32,7 +33,8 @@ public class ControladorVeiculoPilotoHidraulico : ModeloControladorVeiculoGeneri
         controlLinhas,
         controlBordadura,
         controlRealinhar,
-        controlBandeira
+        controlBandeira,
+        controlCheckpoint
     )
     {
         IdentidadeTipoControlador = ServicoTipoControladorNavegacao.TipoControlador(

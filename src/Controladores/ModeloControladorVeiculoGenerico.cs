@@ -32,7 +32,10 @@ using Solribex.Mathematics.Model.Dimensions.Time;
 using Solribex.Mathematics.Model.Geographic;
 using Solribex.Mathematics.Model.Geometry.DoublePrecision;
 using Solribex.Mathematics.Model.TimeDate;
+using Solribex.Presentation.View;
 using Solribex.Threading;
+using Solribex.Dominio.Mensagens.ModuloCapacidade.Dados;
+using Solribex.Maquina.Embarcado.Componentes.Mensagens.ModuloBasico.SensoresPosicao.Dados;
 using DesvioPerpendicularReferencia = Solribex.Maquina.Embarcado.Componentes.Mensagens.ModuloBasico.SensoresRtk.Dados.DesvioPerpendicularReferencia;
 using DispositivoControlando = Solribex.Maquina.Mensagens.ModuloControlador.DispositivosControlando.Dados.DispositivoControlando;
 using FabricaIdentidadeAlarmeNavegacao = Solribex.Maquina.Cadastro.ServicoAplicacao.DominioControlador.ModuloNavegacao.Alarmes.FabricaIdentidadeAlarmeNavegacao;
@@ -89,13 +92,14 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
     private KilometrePerHour velocidadeMinimaVeiculoGps = new(1f);
     private bool aerialViewMode;
 
-    protected ModeloControladorVeiculoGenerico(Bus bus, SynchronizationContext synchronizationContext, ControlLinhasVeiculo controlLinhas, ControlBoraduraVeiculo controlBordadura, ControlRealinhar controlRealinhar, ControlBandeira controlBandeira)
+    protected ModeloControladorVeiculoGenerico(Bus bus, SynchronizationContext synchronizationContext, ControlLinhasVeiculo controlLinhas, ControlBoraduraVeiculo controlBordadura, ControlRealinhar controlRealinhar, ControlBandeira controlBandeira, ControlCheckpoint? controlCheckpoint = null)
         : base(bus, synchronizationContext)
     {
         ControlLinhas = controlLinhas;
         ControlBordadura = controlBordadura;
         ControlRealinhar = controlRealinhar;
         ControlBandeira = controlBandeira;
+        ControlCheckpoint = controlCheckpoint;
     }
 
     public event Action<ApontamentoAlarmeResumido>? ShowPopupAlarmeResumido;
@@ -221,6 +225,8 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
             return;
         }
 
+        await ControlLinhas.MarcarPontoB(StatusControlador.SensorPosicao.Posicao).WithSync();
+
         // Traçar uma nova linha paralela ao ponto A e a perpendicular
         if (ControlLinhas.PontoB is { Pontos.Count: > 0 })
         {
@@ -254,11 +260,9 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
     {
         if (ZonaUtm == null || ControlBordadura == null) return false;
 
-        GeoPolygon2D contornoGeo = await ControlBordadura.FinalizarBordadura();
-
         // Buffering is done in UTM metres, because the offsets are in metres. The results are
         // converted back to WGS84 for display.
-        Polygon2D contornoMetre = GeoConversions.ToUtm(ref contornoGeo, ZonaUtm).ToMetrePolygon();
+        Polygon2D contornoMetre = await ControlBordadura.FinalizarBordadura();
 
         Polygon2D contornoMetreExterior = contornoMetre.Buffer(Largura.Value / 2, true);
 
@@ -517,8 +521,8 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
         }
 
         await ObterVelocidadeMinimaGps(cancellationToken).WithSync();
-        // The signal-loss stopwatch starts here. TrocouPosicao in the base class does not visibly
-        // restart it, so loss is measured from whatever restarts it elsewhere.
+        // The signal-loss stopwatch starts here, and every fix restarts it in TrocouPosicao, so loss
+        // is measured from the last fix.
         tempoPerdidaSinhal.Start();
 
         perspectiveView = true;
@@ -575,6 +579,34 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
 
     protected override async Task TrocouPosicao(CancellationToken cancellationToken)
     {
+        tempoPerdidaSinhal.Restart();
+
+        // Each control gets the zone and the fix. The distance to the selected line feeds every
+        // section's line-distance sensor before the base update reads them.
+        StatusSensorPosicao statusPosicao = StatusControlador.SensorPosicao;
+        if (ControlLinhas != null)
+        {
+            ControlLinhas.ZonaUtm = ZonaUtm;
+            await ControlLinhas.TrocouPosicaoControlador(statusPosicao).WithSync();
+            foreach (SensoresSecaoNavegacao sensoresSecao in SensoresSecaoEditavel)
+                sensoresSecao.DistanciaLinha = ControlLinhas.DistanceToSelectedLine;
+        }
+
+        if (ControlBordadura != null)
+        {
+            ControlBordadura.ZonaUtm = ZonaUtm;
+            await ControlBordadura.TrocouPosicaoControlador(statusPosicao).WithSync();
+        }
+
+        if (ControlCheckpoint != null)
+        {
+            ControlCheckpoint.ZonaUtm = ZonaUtm;
+            await ControlCheckpoint.TrocouPosicaoControlador(statusPosicao).WithSync();
+        }
+
+        if (ControlBandeira != null)
+            ControlBandeira.ZonaUtm = ZonaUtm;
+
         await base.TrocouPosicao(cancellationToken).WithSync();
 
         DesvioPerpendicularReferencia? desvioPointA
@@ -592,6 +624,25 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
         await base.InicializarMapaEspecifico(mapaIdentidade, cancellationToken).WithSync();
 
         this.mapaIdentidade = mapaIdentidade;
+
+        // Each control draws on this map; the stored flag and checkpoints are drawn again.
+        IdentidadeDispositivo identidadeDispositivo = DispositivoControlando.Identidade.IdentidadeDispositivo;
+        if (ControlLinhas != null)
+            await ControlLinhas.InicializarControlLinhas(mapaIdentidade, cancellationToken).WithSync();
+
+        if (ControlBordadura != null)
+            await ControlBordadura.InicializarControlBordaduraVeiculo(mapaIdentidade, PositionUtm2D.Zero, new SynchronizedCommand(FinalizarBordadura), cancellationToken).WithSync();
+
+        if (ControlBandeira != null)
+            await ControlBandeira.InicializarControlBandeira(mapaIdentidade).WithSync();
+
+        if (ControlCheckpoint != null)
+            await ControlCheckpoint.InicializarControlCheckpoint(mapaIdentidade, identidadeDispositivo, DispositivoControlando.ComponenteTeoricoSensorPosicao).WithSync();
+
+        ControlRealinhar?.InicializarControlRealinhar(identidadeDispositivo, DispositivoControlando.ComponenteTeoricoSensorPosicao);
+
+        await MostrarUltimaBandeira().WithSync();
+        await MostrarCheckpoints().WithSync();
     }
 
     protected override async Task FinalizarMapaEspecifico(CancellationToken cancellationToken)
@@ -1010,10 +1061,21 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
     //Método que recebe as linhas planejadas pelo controle de linhas e salva no arquivo de trabalho
     private async Task GuardarNovaLinhaNoPlanejamento(GeoPolyLine2D novaLinha, string nomeCurva)
     {
+        await GuardarCurvaNoPlanejamento(new ShapeCurva(novaLinha, nomeCurva, true)).NoSync();
+
+        // The job's single AB line always becomes the most recently saved curve, whatever else is
+        // stored in the planning.
+        Trabalho.LinhaAB = novaLinha;
+
+        await Bus.Send(new AlterarTrabalho(SessaoDoDispositivo.Identidade.IdentidadeDispositivo, Trabalho)).NoSync();
+    }
+
+    private async Task GuardarCurvaNoPlanejamento(ShapeCurva novaCurva)
+    {
         // The new curve goes first, followed by every curve read back from the stored planning.
         // Nothing is checked for a duplicate name. If reading back fails, only the new curve is
         // stored, replacing the earlier ones.
-        InformacaoCurvaAB curvasSalvas = new([new ShapeCurva(novaLinha, nomeCurva, true)], "Linhas", false);
+        InformacaoCurvaAB curvasSalvas = new([novaCurva], "Linhas", false);
 
         //Primeiro obtém todas as linhas salvas anteriormente no arquivo de trabalho e adiciona elas nas curvasSalvas
         if (TrabalhoPorAplicacao.InformacaoPlanejamento.Data.Any())
@@ -1042,12 +1104,6 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
 
             await ServicoTrabalhoPorAplicacao.Alterar(Bus, DispositivoControlando.Identidade.IdentidadeDispositivo, TrabalhoPorAplicacao).NoSync();
         }
-
-        // The job's single AB line always becomes the most recently saved curve, whatever else is
-        // stored in the planning.
-        Trabalho.LinhaAB = novaLinha;
-
-        await Bus.Send(new AlterarTrabalho(SessaoDoDispositivo.Identidade.IdentidadeDispositivo, Trabalho)).NoSync();
     }
 
     #endregion
@@ -1061,8 +1117,8 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
         Result<SensorPosicao, AvisosSensorPosicao> consulta1
             = await Bus.Send(new ObterSensorPosicao(solicitante,
                                                     DispositivoControlando.ComponenteTeoricoSensorPosicao.IdentidadeComponente,
-                                                    SituacionalTela: true,
-                                                    HabilitarCachePorTempo: true), cancellationToken).NoSync();
+                                                    true,
+                                                    true), cancellationToken).NoSync();
 
         // The plain position sensor is tried first, then the precise one. If both fail, the
         // minimum speed keeps its earlier value and the line and border controls are left
@@ -1073,8 +1129,8 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
             Result<SensorPosicaoPreciso, AvisosSensorPosicaoPreciso> consulta2
                 = await Bus.Send(new ObterSensorPosicaoPreciso(solicitante,
                                                                DispositivoControlando.ComponenteTeoricoSensorPosicao.IdentidadeComponente,
-                                                               SituacionalTela: true,
-                                                               HabilitarCachePorTempo: true), cancellationToken).NoSync();
+                                                               true,
+                                                               true), cancellationToken).NoSync();
 
             if (!consulta2.TryGetValue(out SensorPosicaoPreciso? sensorPosicaoPreciso, out AvisosSensorPosicaoPreciso consulta2Aviso))
             {
@@ -1311,7 +1367,7 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
                     alarmeDistanciaAteLinhaStopwatch.Restart();
                 }
             }
-            else if ((Math.Abs(Sensores.DistanciaLinha.Value) < distanciaAteLinhaMaxima * 1.05 &&
+            else if ((Math.Abs(Sensores.DistanciaLinha.Value) < distanciaAteLinhaMaxima * 0.95 &&
                       alarmeDistanciaAteLinhaStopwatch.IsRunning) || !StatusControlador.Status)
             {
                 if (apontamentoDistanciaAteLinhaMaxima != null)

@@ -7,15 +7,10 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
     /// </summary>
     public class KdTreePonitElement : Point2DIndexable
     {
-        /// <summary>
-        /// Stored here only; nothing in this type exposes the position.
-        /// </summary>
-        private Point2D position;
         private UInt32 id;
 
-        public KdTreePonitElement(Point2D position, UInt32 id)
+        public KdTreePonitElement(Point2D position, UInt32 id) : base(position, id)
         {
-            this.position = position;
             this.id = id;
         }
 

@@ -73,8 +73,8 @@ public static partial class VeiculoExtensions
         var distSp = edge.StartPoint.Distance(point);
         var distEp = edge.EndPoint.Distance(point);
 
-        // Takes the largest of the three distances, not the smallest.
-        return double.Max(double.Max(normal, distSp), distEp);
+        // Takes the smallest of the three distances.
+        return double.Min(double.Min(normal, distSp), distEp);
     }
 
     public static Point2D Normalize(this Point2D p)

@@ -8,7 +8,6 @@ using Solribex.Maquina.Cadastro.ServicoAplicacao.DominioControlador.ModuloBase.D
 using Solribex.Maquina.Cadastro.ServicoAplicacao.DominioControlador.ModuloNavegacao.TiposControlador;
 using Solribex.Maquina.Cadastro.ServicoAplicacao.DominioControlador.ModuloNavegacao.Sensores;
 using Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao.Cadastro;
-using Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao.Cadastro.ModuloVeiculoGuia.Controladores;
 using Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao.Controladores;
 using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosAplicando;
 using Solribex.Maquina.Mensagens.ModuloOperacao.VersoesComponenteTeorico;
@@ -16,7 +15,6 @@ using Solribex.Presentation.View;
 using Solribex.Validation;
 using MetasSensorNavegacao = Solribex.Maquina.Cadastro.ServicoAplicacao.DominioControlador.ModuloNavegacao.Sensores.MetasSensorNavegacao;
 using MetaSensor = Solribex.Maquina.Mensagens.ModuloControlador.Sensores.Dados.MetaSensor;
-using ModeloControladorVeiculoGuia = Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao.Cadastro.ModuloVeiculoGuia.Controladores.ModeloControladorVeiculoGuia;
 
 namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao.Configuracoes.ModuloGuia
 {

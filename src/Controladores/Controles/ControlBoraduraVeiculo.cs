@@ -39,7 +39,7 @@ using Solribex.Validation;
 
 namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao.Controladores.Controles
 {
-    public class ControlBoraduraVeiculo : INotifyPropertyChanged
+    public partial class ControlBoraduraVeiculo : INotifyPropertyChanged
 	{
         private readonly Bus bus;
         private readonly SynchronizationContext synchronizationContext;

@@ -152,7 +152,7 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
                 return;
             }
             
-            var posicaoAtual = statusPosicao.Posicao;
+            var posicaoAtual = statusPosicao.Posicao.ToUtm(ZonaUtm).ToMetrePoint();
             var positionUtm2DAtual = TaskExtensions.RunSync(async () => await result.Value.PosicaoPrecisa.Clone());
             // The correlation between the controller position and the precise position is updated
             // first, and only then is the checkpoint realignment applied.

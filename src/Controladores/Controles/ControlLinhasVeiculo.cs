@@ -361,15 +361,16 @@ public partial class ControlLinhasVeiculo : IDisposable, INotifyPropertyChanged
     /// <summary>
     /// Método principal de atualização da posição
     /// </summary>
-    public Task TrocouPosicaoControlador(StatusSensorPosicao statusPosicao)
+    public async Task TrocouPosicaoControlador(StatusSensorPosicao statusPosicao)
 
     {
+        await GravarPontoCriacao(statusPosicao).WithSync();
         // Position updates are ignored while lines are loading. They are also ignored when no AB
         // line exists, unless the free-curve menu or automatic free-curve creation is active.
-        return LoadingLines || !LinhaAbCriada && !(MenuTipoLinhaSelecionado == TipoLinha.CurvaLivre) &&
+        await (LoadingLines || !LinhaAbCriada && !(MenuTipoLinhaSelecionado == TipoLinha.CurvaLivre) &&
             !criacaoCurvaLivreAutomatica
             ? Task.CompletedTask
-            : FindSelectedLine(statusPosicao);
+            : FindSelectedLine(statusPosicao));
     }
 
     /// <summary>
@@ -967,7 +968,7 @@ public partial class ControlLinhasVeiculo : IDisposable, INotifyPropertyChanged
                 //Verifica se a nova linha criada ficou mais próxima do ponto
                 foreach (var edge in VeiculoExtensions.GetEdgesFromPolyline(segmentedLine))
                 {
-                    var distanceToEdge = VeiculoExtensions.DistanceToSegment(point, edge);
+                    var distanceToEdge = Math.Sqrt(VeiculoExtensions.DistanceToSegment(point, edge));
                     if (distanceToEdge < currentMinDist)
                     {
                         currentMinDist = distanceToEdge;
@@ -988,7 +989,7 @@ public partial class ControlLinhasVeiculo : IDisposable, INotifyPropertyChanged
                 //Verifica se a nova linha criada ficou mais próxima do ponto
                 foreach (var edge in VeiculoExtensions.GetEdgesFromPolyline(segmentedLine))
                 {
-                    var distanceToEdge = VeiculoExtensions.DistanceToSegment(point, edge);
+                    var distanceToEdge = Math.Sqrt(VeiculoExtensions.DistanceToSegment(point, edge));
                     if (distanceToEdge < currentMinDist)
                     {
                         currentMinDist = distanceToEdge;
