@@ -28,7 +28,6 @@ using Solribex.Mathematics.Model.Dimensions.Time;
 using Solribex.Mathematics.Model.Geographic;
 using Solribex.Mathematics.Model.Geometry.DoublePrecision;
 using Solribex.Validation;
-using static Solribex.Infraestrutura.Dependency.DependencyInjection;
 using static Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao.Cadastro.ModeloControladorNavegacao;
 
 namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao.Cadastro;

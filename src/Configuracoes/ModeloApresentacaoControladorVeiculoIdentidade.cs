@@ -6,7 +6,6 @@ using System.Windows.Input;
 using Solribex.Framework.Aplicacao.Messaging;
 using Solribex.Maquina.Cadastro.ModeloAplicacao;
 using Solribex.Maquina.Cadastro.ServicoAplicacao.DominioControlador.ModuloNavegacao.TiposControlador;
-using Solribex.Maquina.Cadastro.ServicoAplicacao.DominioDispositivo.ModuloBase.Dispositivos;
 using Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao.Cadastro;
 using Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao.Controladores;
 using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo;

@@ -14,7 +14,6 @@ using Solribex.Maquina.Mensagens.ModuloEmbarcado.Microcontroladores.Dados;
 using Solribex.Mathematics.Infraestrutura.Shapefile;
 using Solribex.Mathematics.Model.Dimensions.PlaneAngle;
 using Solribex.Mathematics.Model.Geographic;
-using Solribex.Mathematics.Model.GeoMapping;
 using Solribex.Presentation.View;
 
 namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao.Controladores;

@@ -15,7 +15,6 @@ using Solribex.Maquina.Cadastro.ModeloAplicacao.DominioControlador.Controladores
 using Solribex.Maquina.Cadastro.ServicoAplicacao.DominioCapacidade.ModuloBase.Trabalhos;
 using Solribex.Maquina.Cadastro.ServicoAplicacao.DominioCapacidade.ModuloBase.Trabalhos.Dados;
 using Solribex.Maquina.Cadastro.ServicoAplicacao.DominioCapacidade.ModuloBase.TrabalhosPorAplicacao;
-using Solribex.Maquina.Cadastro.ServicoAplicacao.DominioControlador.ModuloNavegacao.ControladoresProfissional;
 using Solribex.Maquina.Cadastro.ServicoAplicacao.DominioControlador.ModuloNavegacao.Indicadores;
 using Solribex.Maquina.Cadastro.ServicoAplicacao.DominioControlador.ModuloNavegacao.Sensores;
 using Solribex.Maquina.Cadastro.ServicoAplicacao.DominioOperacao.ApontamentosAlarmeResumido;
@@ -25,7 +24,6 @@ using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos;
 using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosControlando.Dados;
 using Solribex.Maquina.Mensagens.ModuloControlador.Indicadores.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarmeResumido.Dados;
-using Solribex.Maquina.Mensagens.ModuloOperacao.SessaoDispositivo;
 using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDeTrabalho;
 using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDeTrabalho.Dados;
 using Solribex.Mathematics.Model.Dimensions.Time;
@@ -42,7 +40,6 @@ using FabricaIdentidadeAlarmeNavegacao = Solribex.Maquina.Cadastro.ServicoAplica
 using FabricaIdentidadeIndicadorNavegacao = Solribex.Maquina.Cadastro.ServicoAplicacao.DominioControlador.ModuloNavegacao.Indicadores.FabricaIdentidadeIndicadorNavegacao;
 using InformacaoCurvaAB = Solribex.Maquina.Cadastro.ServicoAplicacao.DominioCapacidade.ModuloBase.Trabalhos.Dados.InformacaoCurvaAB;
 using InformacaoSerializada = Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos.Dados.InformacaoSerializada;
-using IReferenciador = Solribex.Infraestrutura.Dependency.IReferenciador;
 using IndicadoresNavegacao = Solribex.Maquina.Cadastro.ServicoAplicacao.DominioControlador.ModuloNavegacao.Indicadores.IndicadoresNavegacao;
 using ObterSensorPosicao = Solribex.Maquina.Embarcado.Componentes.Mensagens.ModuloBasico.SensoresPosicao.ObterSensorPosicao;
 using ObterSensorPosicaoPreciso = Solribex.Maquina.Embarcado.Componentes.Mensagens.ModuloBasico.SensoresPosicaoPreciso.ObterSensorPosicaoPreciso;

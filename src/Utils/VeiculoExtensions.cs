@@ -1,10 +1,8 @@
-using Solribex.Maquina.Teleoperacao.ModeloNegocio;
 using Solribex.Mathematics.Model.Dimensions.PlaneAngle;
 using Solribex.Mathematics.Model.Algebra.DoublePrecision;
 using Solribex.Mathematics.Model.Geometry.DoublePrecision;
 using Solribex.Mathematics.Model.Geographic;
 using Solribex.Framework.Modelo;
-using Solribex.Mapa.ModeloNegocio;
 using Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao;
 using Solribex.Mathematics.Model.Dimensions.Length;
 

@@ -73,7 +73,8 @@ public abstract class ModeloControladorGenerico<TMetasSensor, TMetasAlarme, TMet
     public StatusControlador StatusControladorEditavel { get; private set; } = null!;
     public TParametroTipoAplicacao Parametros { get; private set; } = new();
     public TParametroTipoAplicacao ParametrosEditaveis { get; private set; } = new();
-    public TIndicadores Indicadores { get; } = new();
+    /// <summary>Work indicators of the session; the float ones start at 0.</summary>
+    public TIndicadores Indicadores { get; } = Zerados(new TIndicadores());
 
     // One sensor set: the editable readings are the published ones.
     public TSensores Sensores => SensoresEditavel;
@@ -214,6 +215,13 @@ public abstract class ModeloControladorGenerico<TMetasSensor, TMetasAlarme, TMet
         var consulta = new ObterParametroTipoAplicacao<TParametroTipoAplicacao>(Solicitante, Solicitante, IdentidadeTipoControlador);
         Parametros = Valor(await Bus.Send(consulta, cancellationToken).ConfigureAwait(false)) ?? new();
         ParametrosEditaveis = Valor(await Bus.Send(consulta, cancellationToken).ConfigureAwait(false)) ?? new();
+    }
+
+    private static TIndicadores Zerados(TIndicadores indicadores)
+    {
+        foreach (var propriedade in typeof(TIndicadores).GetProperties().Where(x => x.PropertyType == typeof(float?) && x.CanWrite))
+            propriedade.SetValue(indicadores, 0f);
+        return indicadores;
     }
 
     private static T? Valor<T, TAviso>(Result<T, TAviso> resultado) => resultado.TryGetValue(out var valor, out _) ? valor : default;

@@ -3,11 +3,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Solribex.Framework.Aplicacao.Messaging;
-using Solribex.Framework.Extensions;
 using Solribex.Maquina.Cadastro.ServicoAplicacao.DominioControlador.ModuloNavegacao.TiposControlador;
-using Solribex.Maquina.Comando;
 using Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao.Controladores;
-using Solribex.Maquina.Mensagens.Mensagens.DispositivosControlando;
 using Solribex.Mathematics.Model;
 using Solribex.Presentation.View;
 

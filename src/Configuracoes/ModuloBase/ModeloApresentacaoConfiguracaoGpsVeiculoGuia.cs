@@ -2,7 +2,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Solribex.Framework.Aplicacao.Messaging;
-using Solribex.Framework.Extensions;
 using Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao.Controladores;
 using Solribex.Presentation.View;
 

@@ -10,7 +10,6 @@ using Solribex.Maquina.Cadastro.ServicoAplicacao.DominioControlador.ModuloNavega
 using Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao.Cadastro;
 using Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao.Controladores;
 using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosAplicando;
-using Solribex.Maquina.Mensagens.ModuloOperacao.VersoesComponenteTeorico;
 using Solribex.Presentation.View;
 using Solribex.Validation;
 using MetasSensorNavegacao = Solribex.Maquina.Cadastro.ServicoAplicacao.DominioControlador.ModuloNavegacao.Sensores.MetasSensorNavegacao;

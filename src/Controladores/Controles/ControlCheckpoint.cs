@@ -16,8 +16,6 @@ using Solribex.Infraestrutura.Dependency;
 using Solribex.Threading;
 using Solribex.Maquina.Embarcado.Componentes.Mensagens.ModuloBasico.SensoresPosicao.Dados;
 using Solribex.Maquina.Embarcado.Componentes.Mensagens.ModuloBasico.SensoresPosicaoPreciso.Dados;
-using Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao.Controladores.Controles.Componentes;
-using Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao.Controladores.PorObjetivo;
 using Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao.Legendas;
 using Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao.Utils;
 using Solribex.Mapa.Mensagens;
