@@ -27,39 +27,11 @@ public class Position2D
     public ArcDegree Latitude { get; }
     public ArcDegree Longitude { get; }
 
-    /// <summary>Geodesic distance on the WGS84 ellipsoid in metres (Vincenty's inverse formula).</summary>
+    /// <summary>Distance in metres, measured in the UTM zone of this position.</summary>
     public double Distance(Position2D other)
     {
-        const double a = 6_378_137, f = 1 / 298.257223563, b = a * (1 - f);
-        var l = other.Longitude.ToRadian().Value - Longitude.ToRadian().Value;
-        var u1 = Math.Atan((1 - f) * Math.Tan(Latitude.ToRadian().Value));
-        var u2 = Math.Atan((1 - f) * Math.Tan(other.Latitude.ToRadian().Value));
-        double sinU1 = Math.Sin(u1), cosU1 = Math.Cos(u1), sinU2 = Math.Sin(u2), cosU2 = Math.Cos(u2);
-        double lambda = l, sinSigma, cosSigma, sigma, cos2Alpha, cos2SigmaM;
-        for (var iteration = 0; ; iteration++)
-        {
-            double sinLambda = Math.Sin(lambda), cosLambda = Math.Cos(lambda);
-            sinSigma = Math.Sqrt(Math.Pow(cosU2 * sinLambda, 2) + Math.Pow(cosU1 * sinU2 - sinU1 * cosU2 * cosLambda, 2));
-            if (sinSigma == 0)
-                return 0;
-            cosSigma = sinU1 * sinU2 + cosU1 * cosU2 * cosLambda;
-            sigma = Math.Atan2(sinSigma, cosSigma);
-            var sinAlpha = cosU1 * cosU2 * sinLambda / sinSigma;
-            cos2Alpha = 1 - sinAlpha * sinAlpha;
-            cos2SigmaM = cos2Alpha == 0 ? 0 : cosSigma - 2 * sinU1 * sinU2 / cos2Alpha;
-            var c = f / 16 * cos2Alpha * (4 + f * (4 - 3 * cos2Alpha));
-            var previous = lambda;
-            lambda = l + (1 - c) * f * sinAlpha * (sigma + c * sinSigma * (cos2SigmaM + c * cosSigma * (-1 + 2 * cos2SigmaM * cos2SigmaM)));
-            // Nearly antipodal points may not converge; the last estimate is then kept.
-            if (Math.Abs(lambda - previous) < 1e-12 || iteration == 200)
-                break;
-        }
-        var u2b = cos2Alpha * (a * a - b * b) / (b * b);
-        var bigA = 1 + u2b / 16384 * (4096 + u2b * (-768 + u2b * (320 - 175 * u2b)));
-        var bigB = u2b / 1024 * (256 + u2b * (-128 + u2b * (74 - 47 * u2b)));
-        var deltaSigma = bigB * sinSigma * (cos2SigmaM + bigB / 4 * (cosSigma * (-1 + 2 * cos2SigmaM * cos2SigmaM)
-            - bigB / 6 * cos2SigmaM * (-3 + 4 * sinSigma * sinSigma) * (-3 + 4 * cos2SigmaM * cos2SigmaM)));
-        return b * bigA * (sigma - deltaSigma);
+        var zone = UtmZone.DaPosicao(this);
+        return ToUtm(zone).ToMetrePoint().Distance(other.ToUtm(zone).ToMetrePoint());
     }
 
     public PositionUtm2D ToUtm(UtmZone zone) => zone.ConvertGeoToUtm(this);
@@ -214,8 +186,6 @@ public static class UtmConversions
 
 public static class GeoConversions
 {
-    public static PolygonUtm2D ToUtm(ref GeoPolygon2D polygon, UtmZone zone) => polygon.ToUtm(zone);
-
     /// <summary>The polygon's outline (metres in the zone) as WGS84 positions.</summary>
     public static GeoPolygon2D ToWgs84From(ref Polygon2D polygon, UtmZone zone) =>
         new([.. polygon.PolyLine2D.Points.Select(p => new PositionUtm2D(new Metre(p.X), new Metre(p.Y)).ToGcs(zone))]);

@@ -154,7 +154,7 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
             var positionUtm2DAtual = TaskExtensions.RunSync(async () => await result.Value.PosicaoPrecisa.Clone());
             // The correlation between the controller position and the precise position is updated
             // first, and only then is the checkpoint realignment applied.
-            await MudarCorrelacaoDeRealinhamento(new PositionUtm2D(posicaoAtual, positionUtm2DAtual));
+            await MudarCorrelacaoDeRealinhamento(bus, componenteTeoricoSensorPosicao, identidadeDispositivo, new PositionUtm2D(posicaoAtual, positionUtm2DAtual));
             await RealinharPorCheckpoint(posicaoAtual, statusPosicao.Yaw);
         }
         
@@ -300,7 +300,8 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
         /// Stores the new correlation, upgrades the notification, then restarts the position sensor
         /// with it. A failure at either of the first two steps leaves the sensor running unchanged.
         /// </summary>
-        private async Task MudarCorrelacaoDeRealinhamento(PositionUtm2D realinhamento)
+        internal static async Task MudarCorrelacaoDeRealinhamento(Bus bus, ComponenteTeorico componenteTeoricoSensorPosicao, IdentidadeDispositivo identidadeDispositivo,
+            PositionUtm2D realinhamento)
         {
             var result = 
                 await bus.Send(new AlterarComponenteSensorPosicaoPreciso(OperationContext.Empty, componenteTeoricoSensorPosicao.Identidade,

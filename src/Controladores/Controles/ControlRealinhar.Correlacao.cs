@@ -1,10 +1,7 @@
 using System.Linq;
 using System.Threading.Tasks;
-using Solribex.Framework.Aplicacao;
 using Solribex.Framework.Aplicacao.Messaging;
-using Solribex.Maquina.Cadastro.ModeloAplicacao.Cmds;
 using Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao.Utils;
-using Solribex.Mathematics.Model;
 using Solribex.Mathematics.Model.Dimensions.Length;
 using Solribex.Mathematics.Model.Dimensions.PlaneAngle;
 using Solribex.Mathematics.Model.Geographic;
@@ -36,32 +33,14 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
             }
 
         /// <summary>
-        /// Guarda a nova correlação no sensor de posição preciso e o reinicia com ela, como no
-        /// realinhamento por checkpoint. Uma falha nos dois primeiros passos deixa o sensor como está.
+        /// Guarda a nova correlação no sensor de posição preciso e o reinicia com ela, pela mesma
+        /// sequência do realinhamento por checkpoint.
         /// </summary>
-        private async Task MudarCorrelacaoDeRealinhamento(PositionUtm2D realinhamento, DirecaoDeRealinhamento direcao)
+        private Task MudarCorrelacaoDeRealinhamento(PositionUtm2D realinhamento, DirecaoDeRealinhamento direcao)
             {
                 Direcao = direcao;
 
-                var result = await bus.Send(new AlterarComponenteSensorPosicaoPreciso(OperationContext.Empty, componenteTeoricoSensorPosicao.Identidade,
-                    identidadeDispositivo, realinhamento)).WithSync();
-
-                if (result.HasFailure)
-                {
-                    return;
-                }
-
-                var redo = await result.Value.UpgradeNotificationAsync(OperationContext.Empty).WithSync(true);
-                if (redo.HasFailure)
-                {
-                    return;
-                }
-
-                var arcDegreeClone = await realinhamento.Position3.ToArcDegree().Clone();
-                await bus.Send(new SensorPosicaoDesligar(OperationContext.Empty, componenteTeoricoSensorPosicao.Identidade)).WithSync();
-
-                await bus.Send(new SensorPosicaoLigar(OperationContext.Empty, componenteTeoricoSensorPosicao.Identidade, identidadeDispositivo, realinhamento, arcDegreeClone,
-                    false)).WithSync();
+                return ControlCheckpoint.MudarCorrelacaoDeRealinhamento(bus, componenteTeoricoSensorPosicao, identidadeDispositivo, realinhamento);
             }
     }
 }
