@@ -622,7 +622,7 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
 
         this.mapaIdentidade = mapaIdentidade;
 
-        // Each control draws on this map; the stored flag and checkpoints are drawn again.
+        // Each control draws on this map.
         IdentidadeDispositivo identidadeDispositivo = DispositivoControlando.Identidade.IdentidadeDispositivo;
         if (ControlLinhas != null)
             await ControlLinhas.InicializarControlLinhas(mapaIdentidade, cancellationToken).WithSync();
@@ -637,9 +637,6 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
             await ControlCheckpoint.InicializarControlCheckpoint(mapaIdentidade, identidadeDispositivo, DispositivoControlando.ComponenteTeoricoSensorPosicao).WithSync();
 
         ControlRealinhar?.InicializarControlRealinhar(identidadeDispositivo, DispositivoControlando.ComponenteTeoricoSensorPosicao);
-
-        await MostrarUltimaBandeira().WithSync();
-        await MostrarCheckpoints().WithSync();
     }
 
     protected override async Task FinalizarMapaEspecifico(CancellationToken cancellationToken)

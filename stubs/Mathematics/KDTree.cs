@@ -13,7 +13,7 @@ public struct NeighbourResult<T>(T point, double distance) where T : Point2DInde
 
 public class NearestNeighbour2D<T> where T : Point2DIndexable
 {
-    /// <summary>Walks the neighbours loaded by TreeNode2D.GetKNearestNeighbours, nearest first.</summary>
+    /// <summary>Walks the neighbours loaded by TreeNode2D.GetKNearestNeighbours as a k-nearest max-heap yields them: farthest first.</summary>
     public struct Enumerator
     {
         private NeighbourResult<T>[]? results;
@@ -48,7 +48,7 @@ public class TreeNode2D<T> where T : Point2DIndexable
 
     /// <summary>Loads the enumerator with the count nearest points, nearest first.</summary>
     public void GetKNearestNeighbours(ref NearestNeighbour2D<T>.Enumerator enumerator, ref Point2D point, int count) =>
-        enumerator = new NearestNeighbour2D<T>.Enumerator(Nearest(point, count, double.PositiveInfinity));
+        enumerator = new NearestNeighbour2D<T>.Enumerator([.. Enumerable.Reverse(Nearest(point, count, double.PositiveInfinity))]);
 
     public void Dispose() => points.Clear();
 

@@ -13,8 +13,10 @@ public readonly record struct SolribexEpochDateTime(long Milliseconds)
 }
 
 /// <summary>Whole seconds since 1970-01-01 UTC.</summary>
-public readonly record struct CoarseSolribexEpochDateTime(long Seconds)
+public readonly record struct CoarseSolribexEpochDateTime(long Seconds) : IComparable<CoarseSolribexEpochDateTime>
 {
+    public int CompareTo(CoarseSolribexEpochDateTime other) => Seconds.CompareTo(other.Seconds);
+
     public static CoarseSolribexEpochDateTime FromDateTime(DateTime dateTime) =>
         new((long)Math.Floor((dateTime.ToUniversalTime() - DateTime.UnixEpoch).TotalSeconds));
 

@@ -62,7 +62,7 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
         private List<IdentidadeMapaLayerMutavelGeometria> identidadesCheckpoints;
         private List<Point2D> checkPoints;
         private TreeNode2D<KdTreePonitElement> nodes;
-        private int lastClosestPointIndex;
+        private int lastClosestPointIndex = -1;
         private ComponenteTeorico componenteTeoricoSensorPosicao;
         private IdentidadeDispositivo identidadeDispositivo;
 

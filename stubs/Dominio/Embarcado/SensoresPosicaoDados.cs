@@ -36,7 +36,8 @@ public class StatusSensorPosicao
 {
     public Position2D Posicao { get; set; } = Position2D.Zero;
 
-    public Point2D PontoEfetorFerramenta2D { get; set; } = Point2D.Zero;
+    /// <summary>The implement's effector point in metres of the controller's zone; the controller fills it when the sensor leaves it unset.</summary>
+    public Point2D PontoEfetorFerramenta2D { get; set; } = null!;
 
     public ArcDegree Heading { get; set; }
 
