@@ -190,10 +190,6 @@ public class BackEndSimulado
 
     public IReadOnlyDictionary<IdentidadeDispositivo, DispositivoAplicando> Implementos => Instantaneo(() => implementos.ToDictionary());
 
-    public IReadOnlyList<SensorPosicao> SensoresPosicao => Instantaneo(() => sensores.Select(s => s.Sensor).ToList());
-
-    public IReadOnlyList<SensorPosicaoPreciso> SensoresPosicaoPreciso => Instantaneo(() => sensoresPrecisos.Select(s => s.Sensor).ToList());
-
     public IReadOnlyList<SessaoDeTrabalho> SessoesDeTrabalho => Instantaneo(() => sessoes.ToList());
 
     public IReadOnlyDictionary<IdentidadeTrabalho, Trabalho> Trabalhos => Instantaneo(() => trabalhos.ToDictionary());

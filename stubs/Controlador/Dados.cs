@@ -56,7 +56,4 @@ public class ConfiguracaoControlador(Minute intervaloMinimoHorimetroParaIniciarL
     bool iniciaINdependenteHorimetro, Percent percentualPatinamentoLimite, Metre distanciaMinimaParaIniciarLancamento,
     Millisecond tempoEsperaParaIniciarLancamento, KilometrePerHour velocidadeMinimaParaIniciarLancamento, bool corteAutomatico,
     bool aceitaCorteAutomaticoCasoParado, bool desaceleracaoAntecipada, bool setarAlturaMaximaEngataAoTrabalho,
-    bool iniciaNegativoLadoOpostoTabela, float percentualLimiteParaTabela)
-{
-    public KilometrePerHour VelocidadeMinimaParaIniciarLancamento { get; } = velocidadeMinimaParaIniciarLancamento;
-}
+    bool iniciaNegativoLadoOpostoTabela, float percentualLimiteParaTabela);

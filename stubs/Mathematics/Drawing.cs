@@ -1,13 +1,7 @@
 // Stand-in for the mathematics library: colours, paints and legends for map layers.
 namespace Solribex.Mathematics.Model.Drawing;
 
-public readonly struct Color(int a, int r, int g, int b)
-{
-    public int A { get; } = a;
-    public int R { get; } = r;
-    public int G { get; } = g;
-    public int B { get; } = b;
-}
+public readonly record struct Color(int A, int R, int G, int B);
 
 public static class Colors
 {

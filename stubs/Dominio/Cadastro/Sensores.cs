@@ -31,24 +31,14 @@ public class ValorSensorNavegacao
 
 public class SensoresNavegacao
 {
-    private readonly Dictionary<SensaoHardware, DesvioPerpendicularReferencia> hardware = new();
-
     public ValorSensorNavegacao DistanciaLinha { get; } = new();
 
     public ValorSensorNavegacao Velocidade { get; } = new();
 
     public ValorSensorNavegacao VelocidadeAngular { get; } = new();
 
-    public IReadOnlyDictionary<SensaoHardware, DesvioPerpendicularReferencia> Hardware => hardware;
-
-    /// <summary>Sets the RTK deviation of that reading; null removes it (reading absent).</summary>
-    public void AtualizarHardware(SensaoHardware sensao, DesvioPerpendicularReferencia? desvio)
-    {
-        if (desvio is null)
-            hardware.Remove(sensao);
-        else
-            hardware[sensao] = desvio;
-    }
+    /// <summary>RTK deviations by reading; empty while no RTK sensor reports.</summary>
+    public IReadOnlyDictionary<SensaoHardware, DesvioPerpendicularReferencia> Hardware { get; } = new Dictionary<SensaoHardware, DesvioPerpendicularReferencia>();
 }
 
 public class SensoresSecaoNavegacao
