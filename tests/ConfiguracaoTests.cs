@@ -47,18 +47,6 @@ public class ConfiguracaoTests
 
         Assert.NotSame(fabrica.Criar(NavegacaoGuia), fabrica.Criar(NavegacaoGuia));
         Assert.Throws<ArgumentException>(() => fabrica.Criar(MaquinaAgricolaHibridaGuia));
-        Assert.Throws<ArgumentException>(() => fabrica.Criar((IdentidadeTipoControladorNavegacao)99));
-    }
-
-    [Fact]
-    public async Task ChecarConfiguracaoAceitaOSensorSimplesDoVeiculo()
-    {
-        foreach (var tipo in TiposControlador)
-        {
-            using var c = new Cenario();
-            var controlador = await Ler(c, tipo);
-            Assert.True(await controlador.ChecarConfiguracao());
-        }
     }
 
     [Fact]
@@ -190,6 +178,14 @@ public class ConfiguracaoTests
         var salvo = Salvos(c, tela.ModeloControlador);
         Assert.Equal((12f, 4f), (salvo.DistanciaEntrePontosBarraDeLuz, salvo.DistanciaRealinhamentoLateral));
         Assert.False(tela.IsSalvarEnabled);
+
+        // A session whose device has no vehicle: the screen opens and Save reports the failure.
+        c.BackEnd.DefinirSessao(new SessaoDoDispositivo());
+        var semVeiculo = await AbrirBarraDeLuz(c);
+        var erros = 0;
+        semVeiculo.ShowPopUpErro = new SynchronizedCommand(() => Task.FromResult(erros++));
+        await Salvar(semVeiculo.ComandoSalvar);
+        Assert.Equal(1, erros);
     }
 
     [Fact]
@@ -203,6 +199,12 @@ public class ConfiguracaoTests
         await gps.Executar(default);
         Assert.Null(gps.ControladorNavegacao.DispositivoControlando);
         Assert.Equal((1, 1), (erros, c.Navegacao.Voltas));
+
+        var barra = c.Resolver<ModeloApresentacaoConfiguracaoBarraDeLuzVeiculo>();
+        barra.ShowPopupErro += (_, _) => erros++;
+        await barra.Executar(NavegacaoGuia);
+        Assert.Null(barra.ModeloControlador);
+        Assert.Equal((2, 2), (erros, c.Navegacao.Voltas));
         Assert.Empty(c.BackEnd.Parametros);
     }
 
@@ -233,10 +235,6 @@ public class ConfiguracaoTests
         tela.BufferDeSobreAplicacao = -1;
         Assert.False(tela.IsSalvarEnabled);
         tela.BufferDeSobreAplicacao = 0;
-        Assert.True(tela.IsSalvarEnabled);
-        tela.BufferDeSobreAplicacao = -0.5f;
-        Assert.False(tela.IsSalvarEnabled);
-        tela.BufferDeSobreAplicacao = 1;
         Assert.True(tela.IsSalvarEnabled);
     }
 

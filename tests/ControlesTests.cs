@@ -202,6 +202,18 @@ public class ControlesTests
         Assert.True(origem.Posicao.Distance(Utm(g, -20, 0)) < 0.01 && origem.ComSensorPosicao);
         await g.RealinharPorCheckpoint();
         Assert.Same(origem, c.Mapa.UltimaOrigemCarro);
+
+        // From (95, -5) heading north, the checkpoint ahead at (100, -20) wins over (50, 30) off
+        // to the side; the origin angle is the negated direction to it, in radians from north.
+        foreach (var (n, e) in new[] { (50.0, 30.0), (100.0, -20.0) })
+        {
+            await c.Fix(g, n, e);
+            await g.MarcarCheckpoint();
+        }
+        await c.Fix(g, 95, -5);
+        await g.RealinharPorCheckpoint();
+        Assert.NotSame(origem, c.Mapa.UltimaOrigemCarro);
+        Assert.Equal(-Math.Atan2(-15, 5), c.Mapa.UltimaOrigemCarro!.Angulo.Value, 0.05);
     }
 
     [Fact]

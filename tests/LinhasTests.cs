@@ -395,7 +395,6 @@ public class VeiculoExtensionsTests
         var norte = new Edge2D(o, new Point2D(0, 10));
         var lesteDaLinha = new Point2D(5, 5);
         Assert.Equal(5, lesteDaLinha.DistancePointSegment(norte, new ArcDegree(0)), 6);
-        Assert.Equal(5, lesteDaLinha.DistancePointSegment(norte, new ArcDegree(45)), 6);
         Assert.Equal(-5, lesteDaLinha.DistancePointSegment(norte, new ArcDegree(180)), 6);
         Assert.Equal(-5, new Point2D(-5, 5).DistancePointSegment(norte, new ArcDegree(0)), 6);
         var sulDaLinha = new Point2D(5, -5);

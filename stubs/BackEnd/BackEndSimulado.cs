@@ -66,7 +66,8 @@ public class BackEndSimulado
         Responder((ObterSessaoDoDispositivo _) => Achar(sessao, AvisosSessaoDoDispositivo.NaoEncontrado));
 
         Responder((ObterDispositivoControlando m) => Achar(Copia(veiculos.GetValueOrDefault(m.IdentidadeDispositivo)), AvisosDispositivoControlando.NaoEncontrado));
-        Responder((AlterarDispositivoControlando m) => Substituir(veiculos, m.DispositivoControlando.Identidade.IdentidadeDispositivo, Copia(m.DispositivoControlando)!)
+        Responder((AlterarDispositivoControlando m) => m.DispositivoControlando is not null
+            && Substituir(veiculos, m.DispositivoControlando.Identidade.IdentidadeDispositivo, Copia(m.DispositivoControlando)!)
             ? AvisosDispositivoControlando.Sucesso : AvisosDispositivoControlando.NaoEncontrado);
         Responder((ObterDispositivoAplicando m) => Achar(Copia(implementos.GetValueOrDefault(m.IdentidadeDispositivo)), AvisosDispositivoAplicando.NaoEncontrado));
         Responder((AlterarDispositivoAplicando m) => Substituir(implementos, m.DispositivoAplicando.Identidade.IdentidadeDispositivo, Copia(m.DispositivoAplicando))

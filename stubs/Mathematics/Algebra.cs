@@ -21,6 +21,6 @@ public readonly struct Vector2D(double x, double y)
 
 public static class VectorMath
 {
-    /// <summary>Direction of the vector in degrees, counter-clockwise from +X, in (-180, 180].</summary>
-    public static double GetAngle(Vector2D vector) => Math.Atan2(vector.Y, vector.X) * 180 / Math.PI;
+    /// <summary>Direction of the vector in degrees, clockwise from +Y (north) like a heading, in (-180, 180].</summary>
+    public static double GetAngle(Vector2D vector) => Math.Atan2(vector.X, vector.Y) * 180 / Math.PI;
 }

@@ -103,6 +103,10 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
         {
             await base.OnRunStarting(input).WithSync();
 
+            // The base went back without a session, so there is no controller to read.
+            if(ModeloControlador is null)
+                return;
+
             if(ModeloControlador.Parametros.DistanciaEntrePontosBarraDeLuz is not null)
             {
                 // The cast to int drops any fractional part of the stored float, so 7.8 shows as
