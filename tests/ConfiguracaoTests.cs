@@ -113,9 +113,13 @@ public class ConfiguracaoTests
             Assert.False(await controlador.ConfigurarAutomaticamente());
             Assert.Null(slot.IdentidadeComponente);
 
-            var preciso = new SensorPosicaoPreciso(new IdentidadeComponente(), Configuracao());
-            c.BackEnd.AdicionarSensor(c.Microcontrolador, preciso);
+            // A precise sensor of another microcontroller is not taken.
             c.BackEnd.AdicionarSensor(c.Microcontrolador, new SensorPosicaoPreciso(new IdentidadeComponente(), Configuracao()));
+            Assert.False(await controlador.ConfigurarAutomaticamente());
+
+            var preciso = new SensorPosicaoPreciso(new IdentidadeComponente(), Configuracao());
+            c.BackEnd.AdicionarSensor(microcontrolador, preciso);
+            c.BackEnd.AdicionarSensor(microcontrolador, new SensorPosicaoPreciso(new IdentidadeComponente(), Configuracao()));
             Assert.True(await controlador.ConfigurarAutomaticamente());
             Assert.Equal(preciso.Identidade, slot.IdentidadeComponente);
 

@@ -97,6 +97,7 @@ public class ControladorTests
         var tela = g.IndicadoresParaTela;
         Assert.Equal((3f, 150f, 60f, 1.5f), (tela.AreaTrabalhada, tela.DistanciaPercorrida, tela.TempoTrabalhado, tela.AreaEfetiva));
         Assert.Equal(7f, g.Indicadores.AreaContorno); // the last session that has it, not a sum
+        Assert.Equal(7f, tela.AreaContorno);
         Assert.Equal(0f, g.Indicadores.AreaTrabalhada);
     }
 
@@ -170,7 +171,7 @@ public class ControladorTests
     }
 
     [Fact]
-    public async Task ConfiguracaoEletronica_RepeticaoContaEConfigurarSemAlarmeEErroDoPiloto()
+    public async Task ConfiguracaoEletronica_RepeticaoContaEConfigurarSemAlarmeNaoEErroDoPiloto()
     {
         using var c = new Cenario();
         var g = await c.IniciarGuia();
@@ -180,13 +181,11 @@ public class ControladorTests
         await g.AlterarConfiguracaoEletronica(false);
 
         Assert.Equal(1f, Apontamento(c, Alarme.PilotoSemComunicacao)!.Valor);
-        Assert.Equal(0f, Apontamento(c, Alarme.ErroPiloto)!.Valor);
 
         await g.AlterarConfiguracaoEletronica(true);
         await g.AlterarConfiguracaoEletronica(true);
 
-        Assert.Equal(1f, Apontamento(c, Alarme.ErroPiloto)!.Valor);
-        Assert.Single(c.BackEnd.Apontamentos, a => a.Identidade.IdentidadeAlarme == Alarme.ErroPiloto);
+        Assert.Null(Apontamento(c, Alarme.ErroPiloto)); // only a failed save is a pilot error
 
         await c.Fix(g, 1, 0);
         await g.AlterarConfiguracaoEletronica(false); // the closed alarm stays closed: a new one opens
@@ -201,7 +200,9 @@ public class ControladorTests
         var g = await c.IniciarGuia();
         await c.Fix(g, 0, 0);
         await c.Fix(g, 10, 0);
-        Assert.NotEmpty(c.Mapa.Layers);
+        await g.MarcarCheckpoint();
+        await g.RealinharPorCheckpoint();
+        var camadas = c.Mapa.Layers.Count;
 
         await g.Finalizar();
 
@@ -211,6 +212,13 @@ public class ControladorTests
         Assert.Equal(g.Indicadores.AreaTrabalhada, area);
         Assert.Empty(c.Mapa.Layers);
         Assert.False(g.ControladorInitialized);
+
+        await g.Iniciar(c.Mapa.NovoMapa()); // started again: every control registers its layers anew
+        Assert.Equal(camadas, c.Mapa.Layers.Count);
+        var origem = c.Mapa.UltimaOrigemCarro;
+        await g.MarcarCheckpoint(); // the new first checkpoint realigns too
+        await g.RealinharPorCheckpoint();
+        Assert.NotSame(origem, c.Mapa.UltimaOrigemCarro);
     }
 
     [Fact]
@@ -315,6 +323,7 @@ public class ControladorAlarmeVelocidadeTests
         });
         var g = await c.IniciarGuia();
         var popups = ControladorTests.Popups(g);
+        g.ShowPopupAlarmeResumido += _ => { if (popups.Count == 1) throw new InvalidOperationException(); }; // later ticks still check
 
         await c.Fix(g, 0, 0, velocidade: 30);
         await ControladorTests.Esperar(() => popups.Count == 1);
@@ -335,9 +344,13 @@ public class ControladorAlarmeVelocidadeTests
 public class ControladorAlarmeLinhaTests
 {
     [Fact]
-    public async Task DistanciaALinha_MaisDe1mAbreEVoltarALinhaFecha()
+    public async Task DistanciaALinha_AlemDaMetaAbreEVoltarALinhaFecha()
     {
         using var c = new Cenario();
+        c.BackEnd.AdicionarImplemento(new DispositivoAplicando(new IdentidadeDispositivoAplicando(c.Dispositivo))
+        {
+            ColecaoMetaSensor = ServicoSensorNavegacao.ObterColecao(new MetasSensorNavegacao { DistanciaLinha = new MetaSensor { Maximo = 2 } }),
+        });
         var g = await c.IniciarGuia();
         g.ControlLinhas.MenuTipoLinhaSelecionado = TipoLinha.Reta;
         await c.Fix(g, 0, 0);
@@ -351,7 +364,7 @@ public class ControladorAlarmeLinhaTests
         var aberto = ControladorTests.Apontamento(c, Alarme.DesvioLinhaForaMeta)!;
         Assert.Equal(3, Math.Abs(aberto.Valor), 0.05);
 
-        await c.Fix(g, 60, 0);
+        await c.Fix(g, 60, 1.5); // under 95 % of the 2-m goal
         await ControladorTests.Esperar(() => popups.Count == 2);
         Assert.Equal(1f, ControladorTests.Apontamento(c, Alarme.DesvioLinhaForaMeta)!.Duracao.Value);
         Assert.Single(c.BackEnd.Apontamentos, a => a.Identidade.IdentidadeAlarme == Alarme.DesvioLinhaForaMeta);

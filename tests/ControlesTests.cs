@@ -204,7 +204,7 @@ public class ControlesTests
         Assert.Same(origem, c.Mapa.UltimaOrigemCarro);
 
         // From (95, -5) heading north, the checkpoint ahead at (100, -20) wins over (50, 30) off
-        // to the side; the origin angle is the negated direction to it, in radians from north.
+        // to the side; the origin angle is the negated direction to it, in degrees from north.
         foreach (var (n, e) in new[] { (50.0, 30.0), (100.0, -20.0) })
         {
             await c.Fix(g, n, e);
@@ -213,7 +213,16 @@ public class ControlesTests
         await c.Fix(g, 95, -5);
         await g.RealinharPorCheckpoint();
         Assert.NotSame(origem, c.Mapa.UltimaOrigemCarro);
-        Assert.Equal(-Math.Atan2(-15, 5), c.Mapa.UltimaOrigemCarro!.Angulo.Value, 0.05);
+        Assert.Equal(-Math.Atan2(-15, 5) * 180 / Math.PI, c.Mapa.UltimaOrigemCarro!.Angulo.Value, 1.0);
+
+        // Heading 350°, the checkpoint ahead at (200, -2), at -11.3°, is 1.3° off across north.
+        await c.Fix(g, 170, 40);
+        await g.MarcarCheckpoint();
+        await c.Fix(g, 200, -2);
+        await g.MarcarCheckpoint();
+        await c.Fix(g, 190, 0, rumo: 350);
+        await g.RealinharPorCheckpoint();
+        Assert.Equal(Math.Atan2(2, 10) * 180 / Math.PI, c.Mapa.UltimaOrigemCarro!.Angulo.Value, 1.0);
     }
 
     [Fact]

@@ -8,6 +8,7 @@ using Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao;
 using Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao.Controladores;
 using Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao.Utils;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos;
+using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos.Dados;
 using Solribex.Mathematics.Model.Dimensions.PlaneAngle;
 using Solribex.Mathematics.Model.Geographic;
 using Solribex.Mathematics.Model.Geometry.DoublePrecision;
@@ -120,6 +121,13 @@ public class LinhasTests
         Assert.Equal([0, 12, 12, 24, 24, 36, 36], linhas.Select(l => Math.Round(l.Linha[1].Distance(a), 1)).Order());
         Assert.True(linhas.Single(l => l.Valor == 1).Linha[1].Distance(a) < 0.01);
         Assert.Single(Linhas(c, 1.5f));
+
+        // Stored lines that cannot be read back are kept, not replaced by the new line alone.
+        using var c2 = new Cenario();
+        c2.TrabalhoPorAplicacao.InformacaoPlanejamento = new InformacaoSerializada("?"u8.ToArray());
+        c2.BackEnd.AdicionarTrabalhoPorAplicacao(c2.TrabalhoPorAplicacao);
+        await ComLinhaAB(c2);
+        Assert.Equal("?"u8.ToArray(), c2.BackEnd.TrabalhosPorAplicacao[c2.TrabalhoPorAplicacao.Identidade].InformacaoPlanejamento.Data);
     }
 
     [Fact]
@@ -210,6 +218,12 @@ public class LinhasTests
         await g.CarregarLinhaAbGuardadaSelecionada(false);
         Assert.Equal(7, Linhas(c).Count);
         Assert.True(Assert.Single(Linhas(c, 1.5f)).Linha[0].Distance(Utm(g, 0, 0)) < 0.01);
+        // Loaded 200 m away: the seven drawn lines (selected ± 3) already reach line 17, 4 m off.
+        await c.Fix(g, 50, 200);
+        await g.CarregarLinhaAbGuardadaSelecionada(false);
+        Assert.InRange(g.ControlLinhas.LineNumber, 14, 17);
+        await c.Fix(g, 51, 200);
+        Assert.Equal((17, -4), (g.ControlLinhas.LineNumber, Math.Round(g.ControlLinhas.DistanceToSelectedLine)));
 
         // Hiding the line in use clears it; the choice is saved in the planning.
         await g.RemoverMostrarLinhaGuardadaSelecionada(false);
@@ -243,6 +257,13 @@ public class LinhasTests
         await g.CarregarLinhaAbGuardadaSelecionada(false);
         Assert.Equal(3, Linhas(c).Count);
         Assert.True(g.ControlLinhas.LinhaAbCriada);
+
+        // Started again on a new map, a straight line gets its seven parallels back.
+        await g.Finalizar();
+        await g.Iniciar(c.Mapa.NovoMapa());
+        g.LinhaAbGuardadaSelecionada = new ShapeCurva(new GeoPolyLine2D(Cenario.Posicao(-50, 3), Cenario.Posicao(50, 3)), "Reta perto", true);
+        await g.CarregarLinhaAbGuardadaSelecionada(false);
+        Assert.Equal(7, Linhas(c).Count);
     }
 
     [Fact]

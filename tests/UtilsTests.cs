@@ -67,7 +67,7 @@ public class UtilsTests
         buffer.Resize(0);
         buffer.AddToLastPosition(1);
         buffer.AddToFirstPosition(1);
-        Assert.Equal((0, 2), (buffer.Length, buffer.Size));
+        Assert.Equal((0, 0), (buffer.Length, buffer.Size));
     }
 
     [Fact]

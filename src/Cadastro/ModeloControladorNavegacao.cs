@@ -144,15 +144,11 @@ public abstract class ModeloControladorNavegacao : ModeloControladorGenerico<Met
         if (alarmeExistente != null)
             alarmeExistente.Duracao = StatusControlador.DataHora - alarmeExistente.Identidade.DataHora;
         // Being configured again closes the open communication alarm. A successful save drops it
-        // from the list, so the next loss opens a new record.
+        // from the list, so the next loss opens a new record. With no open alarm there is nothing
+        // to close.
         if (Configurado)
         {
-            if (alarmeExistente == null)
-            {
-                // Being configured with no open communication alarm is recorded as a pilot error.
-                await ErroBancoDado().NoSync();
-            }
-            else
+            if (alarmeExistente != null)
             {
                 AvisosApontamentoAlarmeResumido result = await ServicoApontamentoAlarmeResumido.Alterar(Bus, DispositivoAplicando.Identidade.IdentidadeDispositivo, alarmeExistente).NoSync();
                 
@@ -179,9 +175,8 @@ public abstract class ModeloControladorNavegacao : ModeloControladorGenerico<Met
             }
             else
             {
-                // While still unconfigured with an alarm already open, a pilot error is recorded,
-                // then the repeat count is raised and saved.
-                await ErroBancoDado().NoSync();
+                // While still unconfigured with an alarm already open, the repeat count is raised
+                // and saved.
                 alarmeExistente.Valor++;
                 AvisosApontamentoAlarmeResumido result = await ServicoApontamentoAlarmeResumido.Alterar(Bus, DispositivoAplicando.Identidade.IdentidadeDispositivo, alarmeExistente).NoSync();
                 if (result == AvisosApontamentoAlarmeResumido.Sucesso)

@@ -605,140 +605,145 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
         protected override async Task ChecandoAlarmes()
         {
             // This is a reentry guard. When a check is still running, the new position change
-            // skips the alarm pass instead of interleaving with it. Atualizando is reset only at
-            // the end of this method.
+            // skips the alarm pass instead of interleaving with it. Atualizando is reset when the
+            // pass ends, even when a bus call throws.
             if (this.Atualizando)
                 return;
 
             this.Atualizando = true;
 
-            // Durations are refreshed before any check. This lets each temporary speed record age
-            // between calls and be compared against AlarmTimer below.
-            if (this.apontamentoAlarmePerdaSinal != null) this.apontamentoAlarmePerdaSinal.Duracao = this.StatusControlador.DataHora - this.apontamentoAlarmePerdaSinal.Identidade.DataHora;
-            if (this.apontamentoMudaSolucaoGps != null) this.apontamentoMudaSolucaoGps.Duracao = this.StatusControlador.DataHora - this.apontamentoMudaSolucaoGps.Identidade.DataHora;
-            if (this.apontamentoVelocidadeMaxima != null) this.apontamentoVelocidadeMaxima.Duracao = this.StatusControlador.DataHora - this.apontamentoVelocidadeMaxima.Identidade.DataHora;
-            if (this.apontamentoVelocidadeMinima != null) this.apontamentoVelocidadeMinima.Duracao = this.StatusControlador.DataHora - this.apontamentoVelocidadeMinima.Identidade.DataHora;
-            if (this.apontamentoVelocidadeMaximaTemp != null) this.apontamentoVelocidadeMaximaTemp.Duracao = this.StatusControlador.DataHora - this.apontamentoVelocidadeMaximaTemp.Identidade.DataHora;
-            if (this.apontamentoVelocidadeMinimaTemp != null) this.apontamentoVelocidadeMinimaTemp.Duracao = this.StatusControlador.DataHora - this.apontamentoVelocidadeMinimaTemp.Identidade.DataHora;
-            if (this.apontamentoBandeira != null)
+            try
             {
-                this.apontamentoBandeira.Duracao = this.StatusControlador.DataHora - this.apontamentoBandeira.Identidade.DataHora;
-                // The flag alarm clears itself once it is older than AlarmTimer (3 s). For
-                // example, a flag marked at t=0 is removed on the first position change after t=3
-                // s.
-                if (this.apontamentoBandeira.Duracao > ModeloControladorVeiculoGenerico.AlarmTimer)
+                // Durations are refreshed before any check. This lets each temporary speed record age
+                // between calls and be compared against AlarmTimer below.
+                if (this.apontamentoAlarmePerdaSinal != null) this.apontamentoAlarmePerdaSinal.Duracao = this.StatusControlador.DataHora - this.apontamentoAlarmePerdaSinal.Identidade.DataHora;
+                if (this.apontamentoMudaSolucaoGps != null) this.apontamentoMudaSolucaoGps.Duracao = this.StatusControlador.DataHora - this.apontamentoMudaSolucaoGps.Identidade.DataHora;
+                if (this.apontamentoVelocidadeMaxima != null) this.apontamentoVelocidadeMaxima.Duracao = this.StatusControlador.DataHora - this.apontamentoVelocidadeMaxima.Identidade.DataHora;
+                if (this.apontamentoVelocidadeMinima != null) this.apontamentoVelocidadeMinima.Duracao = this.StatusControlador.DataHora - this.apontamentoVelocidadeMinima.Identidade.DataHora;
+                if (this.apontamentoVelocidadeMaximaTemp != null) this.apontamentoVelocidadeMaximaTemp.Duracao = this.StatusControlador.DataHora - this.apontamentoVelocidadeMaximaTemp.Identidade.DataHora;
+                if (this.apontamentoVelocidadeMinimaTemp != null) this.apontamentoVelocidadeMinimaTemp.Duracao = this.StatusControlador.DataHora - this.apontamentoVelocidadeMinimaTemp.Identidade.DataHora;
+                if (this.apontamentoBandeira != null)
                 {
-                    // The field is cleared before the await. This keeps the field from pointing at
-                    // an alarm that is being removed while the removal is in flight.
-                    ApontamentoAlarmeResumido temp = this.apontamentoBandeira;
-                    this.apontamentoBandeira = null;
+                    this.apontamentoBandeira.Duracao = this.StatusControlador.DataHora - this.apontamentoBandeira.Identidade.DataHora;
+                    // The flag alarm clears itself once it is older than AlarmTimer (3 s). For
+                    // example, a flag marked at t=0 is removed on the first position change after t=3
+                    // s.
+                    if (this.apontamentoBandeira.Duracao > ModeloControladorVeiculoGenerico.AlarmTimer)
+                    {
+                        // The field is cleared before the await. This keeps the field from pointing at
+                        // an alarm that is being removed while the removal is in flight.
+                        ApontamentoAlarmeResumido temp = this.apontamentoBandeira;
+                        this.apontamentoBandeira = null;
+                        await this.DescadastarAlarmeResumido(temp).NoSync();
+                    }
+                }
+
+                // Controlador sem sinal.
+                if (this.StatusControladorEditavel.SensorPosicao.Qualidade == SolucoesGps.Invalida)
+                {
+                    // Criar Duração ou atualiza se existir a duração.
+                    if (this.apontamentoAlarmePerdaSinal == null)
+                    {
+                        this.apontamentoAlarmePerdaSinal = await this.CadastarAlarmeResumido(FabricaIdentidadeAlarmeNavegacao.PerdaSinalGps)
+                            .NoSync();
+                    }
+                }
+
+                // Quando existir um apontamento deste tipo e o sinal for válido, descadastrar
+                else if (this.apontamentoAlarmePerdaSinal != null)
+                {
+                    // The field is set to null first, so a valid signal on a later call finds nothing
+                    // left to remove.
+                    ApontamentoAlarmeResumido temp = this.apontamentoAlarmePerdaSinal;
+                    this.apontamentoAlarmePerdaSinal = null;
                     await this.DescadastarAlarmeResumido(temp).NoSync();
                 }
-            }
 
-            // Controlador sem sinal.
-            if (this.StatusControladorEditavel.SensorPosicao.Qualidade == SolucoesGps.Invalida)
-            {
-                // Criar Duração ou atualiza se existir a duração.
-                if (this.apontamentoAlarmePerdaSinal == null)
+                // Troca de solução do GPS.
+                if (this.StatusControladorEditavel.SensorPosicao.Qualidade !=
+                        this.StatusControlador.SensorPosicao.Qualidade)
                 {
-                    this.apontamentoAlarmePerdaSinal = await this.CadastarAlarmeResumido(FabricaIdentidadeAlarmeNavegacao.PerdaSinalGps)
-                        .NoSync();
+                    // Criar Duração ou atualiza se existir a duração.
+                    if (this.apontamentoMudaSolucaoGps == null)
+                    {
+                        this.apontamentoMudaSolucaoGps = await this
+                            .CadastarAlarmeResumido(FabricaIdentidadeAlarmeNavegacao.MudaSolucaoGps)
+                            .NoSync();
+                    }
                 }
-            }
 
-            // Quando existir um apontamento deste tipo e o sinal for válido, descadastrar
-            else if (this.apontamentoAlarmePerdaSinal != null)
-            {
-                // The field is set to null first, so a valid signal on a later call finds nothing
-                // left to remove.
-                ApontamentoAlarmeResumido temp = this.apontamentoAlarmePerdaSinal;
-                this.apontamentoAlarmePerdaSinal = null;
-                await this.DescadastarAlarmeResumido(temp).NoSync();
-            }
-
-            // Troca de solução do GPS.
-            if (this.StatusControladorEditavel.SensorPosicao.Qualidade !=
-                    this.StatusControlador.SensorPosicao.Qualidade)
-            {
-                // Criar Duração ou atualiza se existir a duração.
-                if (this.apontamentoMudaSolucaoGps == null)
+                // Quando existir um apontamento deste tipo e o sinal for válido, descadastrar
+                else if (this.apontamentoMudaSolucaoGps != null)
                 {
-                    this.apontamentoMudaSolucaoGps = await this
-                        .CadastarAlarmeResumido(FabricaIdentidadeAlarmeNavegacao.MudaSolucaoGps)
-                        .NoSync();
+                    ApontamentoAlarmeResumido temp = this.apontamentoMudaSolucaoGps;
+                    this.apontamentoMudaSolucaoGps = null;
+                    await this.DescadastarAlarmeResumido(temp).NoSync();
                 }
-            }
 
-            // Quando existir um apontamento deste tipo e o sinal for válido, descadastrar
-            else if (this.apontamentoMudaSolucaoGps != null)
-            {
-                ApontamentoAlarmeResumido temp = this.apontamentoMudaSolucaoGps;
-                this.apontamentoMudaSolucaoGps = null;
-                await this.DescadastarAlarmeResumido(temp).NoSync();
-            }
-
-            // Controlador acima da velocidade maxima.
-            if (this.StatusControlador.SensorPosicao.Velocidade!.Value >
-                this.MetasSensor.Velocidade.Maximo)
-            {
-                // Criar Duração ou atualiza se existir a duração.
-                if (this.apontamentoVelocidadeMaximaTemp != null)
+                // Controlador acima da velocidade maxima.
+                if (this.StatusControlador.SensorPosicao.Velocidade!.Value >
+                    this.MetasSensor.Velocidade.Maximo)
                 {
-                    if (this.apontamentoVelocidadeMaxima == null && this.apontamentoVelocidadeMaximaTemp.Duracao > ModeloControladorVeiculoGenerico.AlarmTimer)
-                        this.apontamentoVelocidadeMaxima = await this.CadastarAlarmeResumido(this.apontamentoVelocidadeMaximaTemp).NoSync();
+                    // Criar Duração ou atualiza se existir a duração.
+                    if (this.apontamentoVelocidadeMaximaTemp != null)
+                    {
+                        if (this.apontamentoVelocidadeMaxima == null && this.apontamentoVelocidadeMaximaTemp.Duracao > ModeloControladorVeiculoGenerico.AlarmTimer)
+                            this.apontamentoVelocidadeMaxima = await this.CadastarAlarmeResumido(this.apontamentoVelocidadeMaximaTemp).NoSync();
+                    }
+                    else
+                    {
+                        this.apontamentoVelocidadeMaximaTemp = this.CriarAlarmeResumido(FabricaIdentidadeAlarmeNavegacao.VelocidadeMaxima);
+                        this.apontamentoVelocidadeMaximaTemp.Valor = this.StatusControlador.SensorPosicao.Velocidade!.Value;
+                    }
                 }
                 else
                 {
-                    this.apontamentoVelocidadeMaximaTemp = this.CriarAlarmeResumido(FabricaIdentidadeAlarmeNavegacao.VelocidadeMaxima);
-                    this.apontamentoVelocidadeMaximaTemp.Valor = this.StatusControlador.SensorPosicao.Velocidade!.Value;
+                    // Dropping back to or below the maximum discards the pending record and removes
+                    // any registered alarm.
+                    this.apontamentoVelocidadeMaximaTemp = null;
+                    if (this.apontamentoVelocidadeMaxima != null)
+                    {
+                        ApontamentoAlarmeResumido temp = this.apontamentoVelocidadeMaxima;
+                        this.apontamentoVelocidadeMaxima = null;
+                        await this.DescadastarAlarmeResumido(temp).NoSync();
+                    }
                 }
-            }
-            else
-            {
-                // Dropping back to or below the maximum discards the pending record and removes
-                // any registered alarm.
-                this.apontamentoVelocidadeMaximaTemp = null;
-                if (this.apontamentoVelocidadeMaxima != null)
-                {
-                    ApontamentoAlarmeResumido temp = this.apontamentoVelocidadeMaxima;
-                    this.apontamentoVelocidadeMaxima = null;
-                    await this.DescadastarAlarmeResumido(temp).NoSync();
-                }
-            }
 
-            // Controlador abaixo da velocidade minima.
-            if (!this.StatusControlador.Parado &&
-                this.StatusControlador.SensorPosicao.Velocidade!.Value <
-                this.MetasSensor.Velocidade.Minimo &&
-                this.StatusControlador.Status)
-            {
-                // Criar Duração ou atualiza se existir a duração.
-                if (this.apontamentoVelocidadeMinimaTemp != null)
+                // Controlador abaixo da velocidade minima.
+                if (!this.StatusControlador.Parado &&
+                    this.StatusControlador.SensorPosicao.Velocidade!.Value <
+                    this.MetasSensor.Velocidade.Minimo &&
+                    this.StatusControlador.Status)
                 {
-                    // This uses the same 3 s delay as the maximum-speed alarm.
-                    if (this.apontamentoVelocidadeMinima == null && this.apontamentoVelocidadeMinimaTemp.Duracao > ModeloControladorVeiculoGenerico.AlarmTimer)
-                        this.apontamentoVelocidadeMinima = await this.CadastarAlarmeResumido(this.apontamentoVelocidadeMinimaTemp).NoSync();
+                    // Criar Duração ou atualiza se existir a duração.
+                    if (this.apontamentoVelocidadeMinimaTemp != null)
+                    {
+                        // This uses the same 3 s delay as the maximum-speed alarm.
+                        if (this.apontamentoVelocidadeMinima == null && this.apontamentoVelocidadeMinimaTemp.Duracao > ModeloControladorVeiculoGenerico.AlarmTimer)
+                            this.apontamentoVelocidadeMinima = await this.CadastarAlarmeResumido(this.apontamentoVelocidadeMinimaTemp).NoSync();
+                    }
+                    else
+                    {
+                        this.apontamentoVelocidadeMinimaTemp = this.CriarAlarmeResumido(FabricaIdentidadeAlarmeNavegacao.VelocidadeMinima);
+                        this.apontamentoVelocidadeMinimaTemp.Valor = this.StatusControlador.SensorPosicao.Velocidade!.Value;
+                    }
                 }
                 else
                 {
-                    this.apontamentoVelocidadeMinimaTemp = this.CriarAlarmeResumido(FabricaIdentidadeAlarmeNavegacao.VelocidadeMinima);
-                    this.apontamentoVelocidadeMinimaTemp.Valor = this.StatusControlador.SensorPosicao.Velocidade!.Value;
+                    // The pending record is discarded whenever the minimum condition stops holding.
+                    this.apontamentoVelocidadeMinimaTemp = null;
+                    if (this.apontamentoVelocidadeMinima != null)
+                    {
+                        ApontamentoAlarmeResumido temp = this.apontamentoVelocidadeMinima;
+                        this.apontamentoVelocidadeMinima = null;
+                        await this.DescadastarAlarmeResumido(temp).NoSync();
+                    }
                 }
             }
-            else
+            finally
             {
-                // The pending record is discarded whenever the minimum condition stops holding.
-                this.apontamentoVelocidadeMinimaTemp = null;
-                if (this.apontamentoVelocidadeMinima != null)
-                {
-                    ApontamentoAlarmeResumido temp = this.apontamentoVelocidadeMinima;
-                    this.apontamentoVelocidadeMinima = null;
-                    await this.DescadastarAlarmeResumido(temp).NoSync();
-                }
+                this.Atualizando = false;
             }
-
-            this.Atualizando = false;
         }
 
         private async Task<bool> CarregarBordadura(bool salvarNoTrabalho)
@@ -1225,11 +1230,6 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
                 this.indicadoresOutrasSecoesDeTrabalho.AreaEfetiva += indicadores.AreaEfetiva ?? 0f;
             }
 
-            // A fresh object replaces the screen indicators, and all values are then filled from
-            // the current and other-session totals.
-            this.IndicadoresParaTela = new IndicadoresNavegacao();
-            this.CalcularIndicadoresTela();
-
             // Por causa de restaurar o trabalho, ao iniciar um novo é preciso ler as informações
             // que estão no trabalho antes de apagar, depois que não sobescrever com fim do trabalho
             // anterior com primeiro do atual principalmente na Area Estimada.
@@ -1239,6 +1239,11 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
                 this.Indicadores.PerimetroContorno = this.indicadoresOutrasSecoesDeTrabalho.PerimetroContorno;
             if (this.Indicadores.AreaSemAplicar is null or 0f)
                 this.Indicadores.AreaSemAplicar = this.indicadoresOutrasSecoesDeTrabalho.AreaSemAplicar;
+
+            // A fresh object replaces the screen indicators, and all values are then filled from
+            // the current and other-session totals, after the restored values above.
+            this.IndicadoresParaTela = new IndicadoresNavegacao();
+            this.CalcularIndicadoresTela();
         }
 
         private async Task RemoverTodaInfoSerializadaDoTrabalhoPorAplicacao()

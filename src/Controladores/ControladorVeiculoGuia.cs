@@ -199,7 +199,7 @@ public class ControladorVeiculoGuia
                 Solicitante: Solicitante,
                 IdentidadeMicrocontrolador: identidadeMicrocontrolador),
             cancellationToken).WithSync();
-        // The first plain position sensor on the microcontroller is preferred. Failing that, the
+        // The first plain position sensor on the microcontroller is preferred. Failing that, its
         // first precise sensor is used. When neither exists, auto-configuration fails and nothing
         // is assigned.
         if (cstSensoresPosicao.TryGetValue(out var sensoresPosicao, out _) && sensoresPosicao.Length > 0)
@@ -209,7 +209,7 @@ public class ControladorVeiculoGuia
         else
         {
             var cstSensoresPosicaoPreciso = await Bus.Send(
-                new ObterTodosSensoresPosicaoPreciso(Solicitante),
+                new ObterTodosSensoresPosicaoPreciso(Solicitante, identidadeMicrocontrolador),
                 cancellationToken).WithSync();
             if (!cstSensoresPosicaoPreciso.TryGetValue(
                     out var sensoresPosicaoPreciso,
@@ -290,8 +290,18 @@ public class ControladorVeiculoGuia
             }
 
             // Reading happens before the streams are disposed. Every exit path below disposes both
-            // streams, so any new return has to do the same.
-            var shapeMap = dadosShapefile.ReadShapeFile(dadosDbf);
+            // streams, so any new return has to do the same; a failed read disposes them too.
+            ShapeMap shapeMap;
+            try
+            {
+                shapeMap = dadosShapefile.ReadShapeFile(dadosDbf);
+            }
+            catch
+            {
+                await dadosShapefile.DisposeAsync().WithSync();
+                await dadosDbf.DisposeAsync().WithSync();
+                throw;
+            }
             var polylineShapes = shapeMap.Shapes.OfType<PolyLineShape>()
                 .ToList();
             if (polylineShapes.Count == 0)
@@ -500,7 +510,17 @@ public class ControladorVeiculoGuia
                 }
             }
 
-            var shapeMap = dadosShapefile.ReadShapeFile(dadosDbf);
+            ShapeMap shapeMap;
+            try
+            {
+                shapeMap = dadosShapefile.ReadShapeFile(dadosDbf);
+            }
+            catch
+            {
+                await dadosShapefile.DisposeAsync().WithSync();
+                await dadosDbf.DisposeAsync().WithSync();
+                throw;
+            }
 
             var polygonShapes = shapeMap.Shapes.OfType<PolygonShape>()
                 .ToList();
@@ -651,13 +671,20 @@ public class ControladorVeiculoGuia
         ImportingLines = true;
         // The import runs off the calling thread so the UI stays responsive. ImportingLines is
         // reset through the SynchronizationContext so that property-change notifications are
-        // raised on the UI context. If ControlLinhas is null, the flag stays true.
+        // raised on the UI context, also when the import throws. If ControlLinhas is null, the
+        // flag stays true.
         _ = Task.Run(async () =>
         {
             if (ControlLinhas != null)
             {
-                await ControlLinhas.ImportarLinhas(lines).WithSync();
-                SynchronizationContext.Post(_ => ImportingLines = false, null);
+                try
+                {
+                    await ControlLinhas.ImportarLinhas(lines).WithSync();
+                }
+                finally
+                {
+                    SynchronizationContext.Post(_ => ImportingLines = false, null);
+                }
             }
         });
         return Task.CompletedTask;

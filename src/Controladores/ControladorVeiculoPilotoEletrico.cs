@@ -82,7 +82,7 @@ public class ControladorVeiculoPilotoEletrico : ModeloControladorVeiculoGenerico
     }
 
     /// <summary>
-    /// Picks the first plain position sensor of the vehicle's microcontroller, or else the first
+    /// Picks the first plain position sensor of the vehicle's microcontroller, or else its first
     /// precise sensor, and stores its id as the position sensor. Returns false when there is no
     /// vehicle or neither query returns a sensor.
     /// </summary>
@@ -101,8 +101,7 @@ public class ControladorVeiculoPilotoEletrico : ModeloControladorVeiculoGenerico
             // precise sensors.
             if (!cst.TryGetValue(out SensorPosicao[]? v, out var a) || v.Length == 0)
             {
-                // Unlike the plain query, this one passes null instead of the microcontroller id.
-                var queryPreciso = new ObterTodosSensoresPosicaoPreciso(Solicitante, null);
+                var queryPreciso = new ObterTodosSensoresPosicaoPreciso(Solicitante, mcu);
                 var cstPreciso = await Bus.Send(queryPreciso, cancellationToken).WithSync();
                 if (!cstPreciso.TryGetValue(out SensorPosicaoPreciso[]? v2, out var a2) || v2.Length == 0)
                     return false;

@@ -491,7 +491,7 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
     {
         await base.ControladorInicializado(cancellationToken).WithSync();
 
-        CriarIndicadoresOutrasSecoesDeTrabalho();
+        await CriarIndicadoresOutrasSecoesDeTrabalho().WithSync();
 
         ControladorInitialized = true;
 
@@ -538,9 +538,6 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
 
         velocidadeMinima =
             ServicoSensorNavegacao.ObterNavegacao(DispositivoAplicando.ColecaoMetaSensor).Velocidade?.Minimo ?? 0;
-
-        //manda distanciaAteLinhaMaxima para 1
-        distanciaAteLinhaMaxima = 1;
     }
 
     protected override async Task ControladorFinalizado(CancellationToken cancellationToken)
@@ -920,10 +917,6 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
             indicadoresOutrasSecoesDeTrabalho.AreaEfetiva += indicadores.AreaEfetiva.GetValueOrDefault();
         }
 
-        IndicadoresParaTela = new IndicadoresNavegacao();
-
-        CalcularIndicadoresTela();
-
         // The current session inherits contour figures from earlier sessions only while its own
         // are still zero.
         if (Indicadores.AreaContorno.GetValueOrDefault() == 0)
@@ -940,6 +933,10 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
         {
             Indicadores.AreaSemAplicar = indicadoresOutrasSecoesDeTrabalho.AreaSemAplicar;
         }
+
+        IndicadoresParaTela = new IndicadoresNavegacao();
+
+        CalcularIndicadoresTela();
     }
 
     private async Task RemoverTodaInfoSerializadaDoTrabalhoPorAplicacao()
@@ -1067,8 +1064,8 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
     private async Task GuardarCurvaNoPlanejamento(ShapeCurva novaCurva)
     {
         // The new curve goes first, followed by every curve read back from the stored planning.
-        // Nothing is checked for a duplicate name. If reading back fails, only the new curve is
-        // stored, replacing the earlier ones.
+        // Nothing is checked for a duplicate name. If reading back fails, the error is shown and
+        // the stored planning is left as it was.
         InformacaoCurvaAB curvasSalvas = new([novaCurva], "Linhas", false);
 
         //Primeiro obtém todas as linhas salvas anteriormente no arquivo de trabalho e adiciona elas nas curvasSalvas
@@ -1082,6 +1079,12 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
             {
                 foreach (ShapeCurva curva in informacaoTrabalhoObtida.Curvas)
                     curvasSalvas.Curvas.Add(curva);
+            }
+            else
+            {
+                ShowPopupErro?.Invoke(this, ("Erro", "Linhas salvas não encontradas " + avisoTrabalho));
+
+                return;
             }
         }
 
@@ -1162,226 +1165,231 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
     {
         // The timer fires every 2 s and nothing waits for the previous callback to finish. This
         // flag makes a tick that overlaps a slower one return at once, so one alarm is not
-        // registered twice. It must be cleared at the end, or every later tick is skipped.
+        // registered twice. It is cleared when the pass ends, even when a bus call throws, or
+        // every later tick would be skipped.
         if (checkingAlarms||StatusControlador == null)
             return;
         checkingAlarms = true;
-        // Signal loss opens an alarm once the loss stopwatch passes 4 s. The alarm stopwatch marks
-        // it as open, so later ticks do not register it again.
-        if (tempoPerdidaSinhal.Elapsed.TotalSeconds > 4 && !alarmeSinalPerdidaStopwatch.IsRunning)
+        try
         {
-            apontamentoAlarmePerdaSinal =
-                new ApontamentoAlarmeResumido(
-                    new IdentidadeApontamentoAlarmeResumido(DispositivoAplicando.Identidade,
-                        FabricaIdentidadeAlarmeNavegacao.PerdaSinalGps,
-                        CoarseSolribexEpochDateTime.FromDateTime(StatusControlador.SensorPosicao.DataHora
-                            .ToLocalDateTime())), SessaoDeTrabalho.Identidade, StatusControlador.SensorPosicao.Posicao,
-                    new Second(0), 0);
-
-            AvisosApontamentoAlarmeResumido aviso =
-                await ServicoApontamentoAlarmeResumido.Cadastrar(Bus, Solicitante, apontamentoAlarmePerdaSinal).NoSync();
-
-            // If registering fails, the record is dropped and the stopwatch stays stopped, so the
-            // next tick tries to open the alarm again.
-            if (aviso != AvisosApontamentoAlarmeResumido.Nenhum)
+            // Signal loss opens an alarm once the loss stopwatch passes 4 s. The alarm stopwatch marks
+            // it as open, so later ticks do not register it again.
+            if (tempoPerdidaSinhal.Elapsed.TotalSeconds > 4 && !alarmeSinalPerdidaStopwatch.IsRunning)
             {
-                apontamentoAlarmePerdaSinal = null;
-            }
-            else
-            {
-                alarmeSinalPerdidaStopwatch.Start();
-                ShowPopupAlarmeResumido?.Invoke(apontamentoAlarmePerdaSinal);
-
-                // While signal is lost, the controller is toggled off through the status command
-                // if it was on.
-                if (StatusControlador.Status)
-                {
-                    ComandoAlterarStatusControlador?.Execute(null);
-                }
-            }
-        }
-        else if (tempoPerdidaSinhal.Elapsed.TotalSeconds < 4 && alarmeSinalPerdidaStopwatch.IsRunning)
-        {
-            if (apontamentoAlarmePerdaSinal != null)
-            {
-                Second dataHora =
-                    CoarseSolribexEpochDateTime.FromDateTime(StatusControlador.SensorPosicao.DataHora.ToLocalDateTime())-
-                    apontamentoAlarmePerdaSinal.Identidade.DataHora;
-            
-                apontamentoAlarmePerdaSinal.Duracao = dataHora;
-                await ServicoApontamentoAlarmeResumido.Alterar(Bus, Solicitante, apontamentoAlarmePerdaSinal).NoSync();
-                ShowPopupAlarmeResumido?.Invoke(apontamentoAlarmePerdaSinal);
-
-                alarmeSinalPerdidaStopwatch.Stop();
-            }
-        }
-
-        //Alarme para Velocidade Maxima
-        if (StatusControlador.SensorPosicao.Velocidade!.Value > velocidadeMaxima &&
-            !alarmeVelocidadeMaximaStopwatch.IsRunning)
-        {
-            apontamentoVelocidadeMaxima = new ApontamentoAlarmeResumido(new IdentidadeApontamentoAlarmeResumido(
-                    DispositivoAplicando.Identidade, FabricaIdentidadeAlarmeNavegacao.VelocidadeMaxima,
-                    CoarseSolribexEpochDateTime.FromDateTime(
-                        StatusControlador.SensorPosicao.DataHora.ToLocalDateTime())), SessaoDeTrabalho.Identidade,
-                StatusControlador.SensorPosicao.Posicao, new Second(0),
-                StatusControlador.SensorPosicao.Velocidade.Value);
-
-            AvisosApontamentoAlarmeResumido aviso =
-                await ServicoApontamentoAlarmeResumido.Cadastrar(Bus, Solicitante, apontamentoVelocidadeMaxima).NoSync();
-
-            if (aviso != AvisosApontamentoAlarmeResumido.Nenhum)
-            {
-                apontamentoVelocidadeMaxima = null;
-            }
-            else
-            {
-                alarmeVelocidadeMaximaStopwatch.Start();
-                ShowPopupAlarmeResumido?.Invoke(apontamentoVelocidadeMaxima);
-            }
-        }
-        else if (alarmeVelocidadeMaximaStopwatch.Elapsed.TotalSeconds > 8)
-        {
-            if (apontamentoVelocidadeMaxima != null)
-            {
-                apontamentoVelocidadeMaxima.Valor = StatusControlador.SensorPosicao.Velocidade.Value;
-                await ServicoApontamentoAlarmeResumido.Alterar(Bus, Solicitante, apontamentoVelocidadeMaxima).NoSync();
-                ShowPopupAlarmeResumido?.Invoke(apontamentoVelocidadeMaxima);
-
-                alarmeVelocidadeMaximaStopwatch.Restart();
-            }
-        }
-        else if (StatusControlador.SensorPosicao.Velocidade!.Value < velocidadeMaxima * 0.95 &&
-                 alarmeVelocidadeMaximaStopwatch.IsRunning)
-        {
-            if (apontamentoVelocidadeMaxima != null)
-            {
-                
-                Second dataHora = CoarseSolribexEpochDateTime.FromDateTime(StatusControlador.SensorPosicao.DataHora.ToLocalDateTime())-
-                                  apontamentoVelocidadeMaxima.Identidade.DataHora;
-            
-                apontamentoVelocidadeMaxima.Duracao = dataHora;
-
-                await ServicoApontamentoAlarmeResumido.Alterar(Bus, Solicitante, apontamentoVelocidadeMaxima).NoSync();
-                ShowPopupAlarmeResumido?.Invoke(apontamentoVelocidadeMaxima);
-
-                alarmeVelocidadeMaximaStopwatch.Stop();
-                apontamentoVelocidadeMaxima = null;
-            }
-        }
-
-        //Alarme para Velocidade para Abaixo da minima
-        if (StatusControlador.SensorPosicao.Velocidade!.Value < velocidadeMinima && !alarmeVelocidadeMinimaStopwatch.IsRunning && StatusControlador.Status)
-        {
-            apontamentoVelocidadeMinima =
-                new ApontamentoAlarmeResumido(
-                    new IdentidadeApontamentoAlarmeResumido(DispositivoAplicando.Identidade,
-                        FabricaIdentidadeAlarmeNavegacao.VelocidadeMinima,
-                        CoarseSolribexEpochDateTime.FromDateTime(StatusControlador.SensorPosicao.DataHora
-                            .ToLocalDateTime())), SessaoDeTrabalho.Identidade, StatusControlador.SensorPosicao.Posicao,
-                    new Second(0), StatusControlador.SensorPosicao.Velocidade.Value);
-
-            AvisosApontamentoAlarmeResumido aviso =
-                await ServicoApontamentoAlarmeResumido.Cadastrar(Bus,Solicitante, apontamentoVelocidadeMinima).NoSync();
-
-            if (aviso != AvisosApontamentoAlarmeResumido.Nenhum)
-            {
-                apontamentoVelocidadeMinima = null;
-            }
-            else
-            {
-                alarmeVelocidadeMinimaStopwatch.Start();
-                ShowPopupAlarmeResumido?.Invoke(apontamentoVelocidadeMinima);
-            }
-        }
-        else if (alarmeVelocidadeMinimaStopwatch.Elapsed.TotalSeconds > 8)
-        {
-            if (apontamentoVelocidadeMinima != null)
-            {
-                apontamentoVelocidadeMinima.Valor = StatusControlador.SensorPosicao.Velocidade.Value;
-                await ServicoApontamentoAlarmeResumido.Alterar(Bus, Solicitante, apontamentoVelocidadeMinima).NoSync();
-                ShowPopupAlarmeResumido?.Invoke(apontamentoVelocidadeMinima);
-
-                alarmeVelocidadeMinimaStopwatch.Restart();
-            }
-        }
-        else if ((StatusControlador.SensorPosicao.Velocidade!.Value > velocidadeMinima * 1.05 &&
-                  alarmeVelocidadeMinimaStopwatch.IsRunning) || !StatusControlador.Status)
-        {
-            if (apontamentoVelocidadeMinima != null)
-            {
-                
-                Second dataHora = CoarseSolribexEpochDateTime.FromDateTime(StatusControlador.SensorPosicao.DataHora.ToLocalDateTime())-
-                                  apontamentoVelocidadeMinima.Identidade.DataHora;
-
-                apontamentoVelocidadeMinima.Duracao = dataHora;
-
-                await ServicoApontamentoAlarmeResumido.Alterar(Bus, Solicitante, apontamentoVelocidadeMinima).NoSync();
-                ShowPopupAlarmeResumido?.Invoke(apontamentoVelocidadeMinima);
-
-                alarmeVelocidadeMinimaStopwatch.Stop();
-                apontamentoVelocidadeMinima = null;
-            }
-        }
-
-        //alarme para Distancia até a linha Maxima
-        if (Sensores.DistanciaLinha != null)
-        {
-            if (Math.Abs(Sensores.DistanciaLinha.Value) > distanciaAteLinhaMaxima &&
-                !alarmeDistanciaAteLinhaStopwatch.IsRunning && StatusControlador.Status)
-            {
-                apontamentoDistanciaAteLinhaMaxima = new ApontamentoAlarmeResumido(
-                    new IdentidadeApontamentoAlarmeResumido(DispositivoAplicando.Identidade,
-                        FabricaIdentidadeAlarmeNavegacao.DesvioLinhaForaMeta,
-                        CoarseSolribexEpochDateTime.FromDateTime(StatusControlador.SensorPosicao.DataHora
-                            .ToLocalDateTime())), SessaoDeTrabalho.Identidade, StatusControlador.SensorPosicao.Posicao,
-                    new Second(0), Sensores.DistanciaLinha.Value);
+                apontamentoAlarmePerdaSinal =
+                    new ApontamentoAlarmeResumido(
+                        new IdentidadeApontamentoAlarmeResumido(DispositivoAplicando.Identidade,
+                            FabricaIdentidadeAlarmeNavegacao.PerdaSinalGps,
+                            CoarseSolribexEpochDateTime.FromDateTime(StatusControlador.SensorPosicao.DataHora
+                                .ToLocalDateTime())), SessaoDeTrabalho.Identidade, StatusControlador.SensorPosicao.Posicao,
+                        new Second(0), 0);
 
                 AvisosApontamentoAlarmeResumido aviso =
-                    await ServicoApontamentoAlarmeResumido.Cadastrar(Bus,Solicitante, apontamentoDistanciaAteLinhaMaxima).NoSync();
+                    await ServicoApontamentoAlarmeResumido.Cadastrar(Bus, Solicitante, apontamentoAlarmePerdaSinal).NoSync();
 
+                // If registering fails, the record is dropped and the stopwatch stays stopped, so the
+                // next tick tries to open the alarm again.
                 if (aviso != AvisosApontamentoAlarmeResumido.Nenhum)
                 {
-                    apontamentoDistanciaAteLinhaMaxima = null;
+                    apontamentoAlarmePerdaSinal = null;
                 }
                 else
                 {
-                    alarmeDistanciaAteLinhaStopwatch.Start();
-                    ShowPopupAlarmeResumido?.Invoke(apontamentoDistanciaAteLinhaMaxima);
-                }
-            }
-            else if (alarmeDistanciaAteLinhaStopwatch.Elapsed.TotalSeconds > 8)
-            {
-                if (apontamentoDistanciaAteLinhaMaxima != null)
-                {
-                    apontamentoDistanciaAteLinhaMaxima.Valor = Sensores.DistanciaLinha.Value;
-                    await ServicoApontamentoAlarmeResumido.Alterar(Bus,Solicitante, apontamentoDistanciaAteLinhaMaxima).NoSync();
-                    ShowPopupAlarmeResumido?.Invoke(apontamentoDistanciaAteLinhaMaxima);
+                    alarmeSinalPerdidaStopwatch.Start();
+                    ShowPopupAlarmeResumido?.Invoke(apontamentoAlarmePerdaSinal);
 
-                    alarmeDistanciaAteLinhaStopwatch.Restart();
+                    // While signal is lost, the controller is toggled off through the status command
+                    // if it was on.
+                    if (StatusControlador.Status)
+                    {
+                        ComandoAlterarStatusControlador?.Execute(null);
+                    }
                 }
             }
-            else if ((Math.Abs(Sensores.DistanciaLinha.Value) < distanciaAteLinhaMaxima * 0.95 &&
-                      alarmeDistanciaAteLinhaStopwatch.IsRunning) || !StatusControlador.Status)
+            else if (tempoPerdidaSinhal.Elapsed.TotalSeconds < 4 && alarmeSinalPerdidaStopwatch.IsRunning)
             {
-                if (apontamentoDistanciaAteLinhaMaxima != null)
+                if (apontamentoAlarmePerdaSinal != null)
                 {
                     Second dataHora =
-                        CoarseSolribexEpochDateTime.FromDateTime(StatusControlador.SensorPosicao.DataHora.ToLocalDateTime()) -
-                        apontamentoDistanciaAteLinhaMaxima.Identidade.DataHora;
-            
-                    apontamentoDistanciaAteLinhaMaxima.Duracao = dataHora;
-                    await ServicoApontamentoAlarmeResumido.Alterar(Bus,Solicitante, apontamentoDistanciaAteLinhaMaxima).NoSync();
-                    ShowPopupAlarmeResumido?.Invoke(apontamentoDistanciaAteLinhaMaxima);
+                        CoarseSolribexEpochDateTime.FromDateTime(StatusControlador.SensorPosicao.DataHora.ToLocalDateTime())-
+                        apontamentoAlarmePerdaSinal.Identidade.DataHora;
 
-                    alarmeDistanciaAteLinhaStopwatch.Stop();
-                    apontamentoDistanciaAteLinhaMaxima = null;
+                    apontamentoAlarmePerdaSinal.Duracao = dataHora;
+                    await ServicoApontamentoAlarmeResumido.Alterar(Bus, Solicitante, apontamentoAlarmePerdaSinal).NoSync();
+                    ShowPopupAlarmeResumido?.Invoke(apontamentoAlarmePerdaSinal);
+
+                    alarmeSinalPerdidaStopwatch.Stop();
+                }
+            }
+
+            //Alarme para Velocidade Maxima
+            if (StatusControlador.SensorPosicao.Velocidade!.Value > velocidadeMaxima &&
+                !alarmeVelocidadeMaximaStopwatch.IsRunning)
+            {
+                apontamentoVelocidadeMaxima = new ApontamentoAlarmeResumido(new IdentidadeApontamentoAlarmeResumido(
+                        DispositivoAplicando.Identidade, FabricaIdentidadeAlarmeNavegacao.VelocidadeMaxima,
+                        CoarseSolribexEpochDateTime.FromDateTime(
+                            StatusControlador.SensorPosicao.DataHora.ToLocalDateTime())), SessaoDeTrabalho.Identidade,
+                    StatusControlador.SensorPosicao.Posicao, new Second(0),
+                    StatusControlador.SensorPosicao.Velocidade.Value);
+
+                AvisosApontamentoAlarmeResumido aviso =
+                    await ServicoApontamentoAlarmeResumido.Cadastrar(Bus, Solicitante, apontamentoVelocidadeMaxima).NoSync();
+
+                if (aviso != AvisosApontamentoAlarmeResumido.Nenhum)
+                {
+                    apontamentoVelocidadeMaxima = null;
+                }
+                else
+                {
+                    alarmeVelocidadeMaximaStopwatch.Start();
+                    ShowPopupAlarmeResumido?.Invoke(apontamentoVelocidadeMaxima);
+                }
+            }
+            else if (alarmeVelocidadeMaximaStopwatch.Elapsed.TotalSeconds > 8)
+            {
+                if (apontamentoVelocidadeMaxima != null)
+                {
+                    apontamentoVelocidadeMaxima.Valor = StatusControlador.SensorPosicao.Velocidade.Value;
+                    await ServicoApontamentoAlarmeResumido.Alterar(Bus, Solicitante, apontamentoVelocidadeMaxima).NoSync();
+                    ShowPopupAlarmeResumido?.Invoke(apontamentoVelocidadeMaxima);
+
+                    alarmeVelocidadeMaximaStopwatch.Restart();
+                }
+            }
+            else if (StatusControlador.SensorPosicao.Velocidade!.Value < velocidadeMaxima * 0.95 &&
+                     alarmeVelocidadeMaximaStopwatch.IsRunning)
+            {
+                if (apontamentoVelocidadeMaxima != null)
+                {
+
+                    Second dataHora = CoarseSolribexEpochDateTime.FromDateTime(StatusControlador.SensorPosicao.DataHora.ToLocalDateTime())-
+                                      apontamentoVelocidadeMaxima.Identidade.DataHora;
+
+                    apontamentoVelocidadeMaxima.Duracao = dataHora;
+
+                    await ServicoApontamentoAlarmeResumido.Alterar(Bus, Solicitante, apontamentoVelocidadeMaxima).NoSync();
+                    ShowPopupAlarmeResumido?.Invoke(apontamentoVelocidadeMaxima);
+
+                    alarmeVelocidadeMaximaStopwatch.Stop();
+                    apontamentoVelocidadeMaxima = null;
+                }
+            }
+
+            //Alarme para Velocidade para Abaixo da minima
+            if (StatusControlador.SensorPosicao.Velocidade!.Value < velocidadeMinima && !alarmeVelocidadeMinimaStopwatch.IsRunning && StatusControlador.Status)
+            {
+                apontamentoVelocidadeMinima =
+                    new ApontamentoAlarmeResumido(
+                        new IdentidadeApontamentoAlarmeResumido(DispositivoAplicando.Identidade,
+                            FabricaIdentidadeAlarmeNavegacao.VelocidadeMinima,
+                            CoarseSolribexEpochDateTime.FromDateTime(StatusControlador.SensorPosicao.DataHora
+                                .ToLocalDateTime())), SessaoDeTrabalho.Identidade, StatusControlador.SensorPosicao.Posicao,
+                        new Second(0), StatusControlador.SensorPosicao.Velocidade.Value);
+
+                AvisosApontamentoAlarmeResumido aviso =
+                    await ServicoApontamentoAlarmeResumido.Cadastrar(Bus,Solicitante, apontamentoVelocidadeMinima).NoSync();
+
+                if (aviso != AvisosApontamentoAlarmeResumido.Nenhum)
+                {
+                    apontamentoVelocidadeMinima = null;
+                }
+                else
+                {
+                    alarmeVelocidadeMinimaStopwatch.Start();
+                    ShowPopupAlarmeResumido?.Invoke(apontamentoVelocidadeMinima);
+                }
+            }
+            else if (alarmeVelocidadeMinimaStopwatch.Elapsed.TotalSeconds > 8)
+            {
+                if (apontamentoVelocidadeMinima != null)
+                {
+                    apontamentoVelocidadeMinima.Valor = StatusControlador.SensorPosicao.Velocidade.Value;
+                    await ServicoApontamentoAlarmeResumido.Alterar(Bus, Solicitante, apontamentoVelocidadeMinima).NoSync();
+                    ShowPopupAlarmeResumido?.Invoke(apontamentoVelocidadeMinima);
+
+                    alarmeVelocidadeMinimaStopwatch.Restart();
+                }
+            }
+            else if ((StatusControlador.SensorPosicao.Velocidade!.Value > velocidadeMinima * 1.05 &&
+                      alarmeVelocidadeMinimaStopwatch.IsRunning) || !StatusControlador.Status)
+            {
+                if (apontamentoVelocidadeMinima != null)
+                {
+
+                    Second dataHora = CoarseSolribexEpochDateTime.FromDateTime(StatusControlador.SensorPosicao.DataHora.ToLocalDateTime())-
+                                      apontamentoVelocidadeMinima.Identidade.DataHora;
+
+                    apontamentoVelocidadeMinima.Duracao = dataHora;
+
+                    await ServicoApontamentoAlarmeResumido.Alterar(Bus, Solicitante, apontamentoVelocidadeMinima).NoSync();
+                    ShowPopupAlarmeResumido?.Invoke(apontamentoVelocidadeMinima);
+
+                    alarmeVelocidadeMinimaStopwatch.Stop();
+                    apontamentoVelocidadeMinima = null;
+                }
+            }
+
+            //alarme para Distancia até a linha Maxima
+            if (Sensores.DistanciaLinha != null)
+            {
+                if (Math.Abs(Sensores.DistanciaLinha.Value) > distanciaAteLinhaMaxima &&
+                    !alarmeDistanciaAteLinhaStopwatch.IsRunning && StatusControlador.Status)
+                {
+                    apontamentoDistanciaAteLinhaMaxima = new ApontamentoAlarmeResumido(
+                        new IdentidadeApontamentoAlarmeResumido(DispositivoAplicando.Identidade,
+                            FabricaIdentidadeAlarmeNavegacao.DesvioLinhaForaMeta,
+                            CoarseSolribexEpochDateTime.FromDateTime(StatusControlador.SensorPosicao.DataHora
+                                .ToLocalDateTime())), SessaoDeTrabalho.Identidade, StatusControlador.SensorPosicao.Posicao,
+                        new Second(0), Sensores.DistanciaLinha.Value);
+
+                    AvisosApontamentoAlarmeResumido aviso =
+                        await ServicoApontamentoAlarmeResumido.Cadastrar(Bus,Solicitante, apontamentoDistanciaAteLinhaMaxima).NoSync();
+
+                    if (aviso != AvisosApontamentoAlarmeResumido.Nenhum)
+                    {
+                        apontamentoDistanciaAteLinhaMaxima = null;
+                    }
+                    else
+                    {
+                        alarmeDistanciaAteLinhaStopwatch.Start();
+                        ShowPopupAlarmeResumido?.Invoke(apontamentoDistanciaAteLinhaMaxima);
+                    }
+                }
+                else if (alarmeDistanciaAteLinhaStopwatch.Elapsed.TotalSeconds > 8)
+                {
+                    if (apontamentoDistanciaAteLinhaMaxima != null)
+                    {
+                        apontamentoDistanciaAteLinhaMaxima.Valor = Sensores.DistanciaLinha.Value;
+                        await ServicoApontamentoAlarmeResumido.Alterar(Bus,Solicitante, apontamentoDistanciaAteLinhaMaxima).NoSync();
+                        ShowPopupAlarmeResumido?.Invoke(apontamentoDistanciaAteLinhaMaxima);
+
+                        alarmeDistanciaAteLinhaStopwatch.Restart();
+                    }
+                }
+                else if ((Math.Abs(Sensores.DistanciaLinha.Value) < distanciaAteLinhaMaxima * 0.95 &&
+                          alarmeDistanciaAteLinhaStopwatch.IsRunning) || !StatusControlador.Status)
+                {
+                    if (apontamentoDistanciaAteLinhaMaxima != null)
+                    {
+                        Second dataHora =
+                            CoarseSolribexEpochDateTime.FromDateTime(StatusControlador.SensorPosicao.DataHora.ToLocalDateTime()) -
+                            apontamentoDistanciaAteLinhaMaxima.Identidade.DataHora;
+
+                        apontamentoDistanciaAteLinhaMaxima.Duracao = dataHora;
+                        await ServicoApontamentoAlarmeResumido.Alterar(Bus,Solicitante, apontamentoDistanciaAteLinhaMaxima).NoSync();
+                        ShowPopupAlarmeResumido?.Invoke(apontamentoDistanciaAteLinhaMaxima);
+
+                        alarmeDistanciaAteLinhaStopwatch.Stop();
+                        apontamentoDistanciaAteLinhaMaxima = null;
+                    }
                 }
             }
         }
-        
-        
-        checkingAlarms = false;
+        finally
+        {
+            checkingAlarms = false;
+        }
     }
     #endregion
 }

@@ -124,13 +124,14 @@ public class CircularBuffer<T> : IEnumerable<T>
 
     public void Resize(int size)
     {
-        // A size of zero or less empties the buffer without changing Size and without notifying.
-        // Later adds are then ignored because the array length is 0.
+        // A size of zero or less empties the buffer and sets Size to 0. Later adds are then
+        // ignored because the array length is 0.
         if (size <= 0)
         {
             this.array = Array.Empty<T>();
             this.firstElementPosition = 0;
             this.Length = 0;
+            this.Size = 0;
         }
         else
         {
@@ -146,11 +147,11 @@ public class CircularBuffer<T> : IEnumerable<T>
             {
                 IncreaseSize(size);
             }
+        }
 
-            if (this.IsPropertyChangedNotificationDisabled == false)
-            {
-                this.propertyChangedDispatcher.Notify("CircularBuffer");
-            }
+        if (this.IsPropertyChangedNotificationDisabled == false)
+        {
+            this.propertyChangedDispatcher.Notify("CircularBuffer");
         }
     }
 

@@ -353,7 +353,7 @@ public static partial class VeiculoExtensions
         if (t >= 0 && t <= 1 && u >= 0 && u <= 1)
         {
             // Ponto de interseção
-            intersection = new Point2D((float)(p1.X + u * s1_x), (float)(p1.Y + u * s1_y));
+            intersection = new Point2D(p1.X + u * s1_x, p1.Y + u * s1_y);
             return true;
         }
 
@@ -490,8 +490,8 @@ public static partial class VeiculoExtensions
             if (Math.Abs(acc) >= maxAng - (1e-5) || Math.Abs(turnPerMeter) < 1e-6)
             {
                 // Reta: avança tudo como linha
-                cur = new Point2D((float)(cur.X + Math.Cos(heading) * remaining),
-                                  (float)(cur.Y + Math.Sin(heading) * remaining));
+                cur = new Point2D(cur.X + Math.Cos(heading) * remaining,
+                                  cur.Y + Math.Sin(heading) * remaining);
                 result.Add(cur);
                 break;
             }
@@ -516,8 +516,8 @@ public static partial class VeiculoExtensions
             heading += turnAmt;
             acc += Math.Abs(turnAmt);
             cur = new Point2D(
-                (float)(cur.X + Math.Cos(heading) * stepLocal),
-                (float)(cur.Y + Math.Sin(heading) * stepLocal)
+                cur.X + Math.Cos(heading) * stepLocal,
+                cur.Y + Math.Sin(heading) * stepLocal
             );
             result.Add(cur);
             remaining -= stepLocal;

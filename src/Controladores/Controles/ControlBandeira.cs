@@ -65,6 +65,7 @@ public class ControlBandeira
         if (layerMutavelBandeira != null)
         {
             await Bus.Send(new DescadastrarLayerMutavel(layerMutavelBandeira)).WithSync();
+            layerMutavelBandeira = null;
             identidadeBandeira = null;
             bandeira = Point2D.Zero;
         }

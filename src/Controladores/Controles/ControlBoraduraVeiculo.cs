@@ -143,8 +143,8 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
             IdentidadeMapa mapaIdentidade, PositionUtm2D deslocamentoDispControlando,
             ICommand commandFinalizar, CancellationToken cancellationToken)
         {
-            // The layer is registered once and reused on later calls; a new drawing line is still
-            // registered on every call.
+            // The layer is registered once and reused on later calls until FinalizarMapa removes
+            // it; a new drawing line is still registered on every call.
             if (layerMutavelLinhaBordadura == null)
             {
                 layerMutavelLinhaBordadura = await bus.Send(new CadastrarLayerMutavel(mapaIdentidade, LayerType.Mutable), cancellationToken).WithSync();
@@ -173,14 +173,13 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
             {
                 var aviso = await bus.Send(new DescadastrarLayerMutavel(layerMutavelLinhaBordadura)).WithSync();
                 Verify.Operation(aviso == AvisosMapa.OperationOK, "Erro ao descadastrar layer linha bordadura");
+                layerMutavelLinhaBordadura = null;
             }
             
             // The result is cleared even when no layer was registered.
             Contorno = Polygon2D.Zero;
             ContornoGeo = GeoPolygon2D.Zero;
             BordaduraCriada = false;
-            // The layer field is not cleared here, so a later initialization reuses the same layer
-            // identity.
             ControlBordaduraInicializado = false;
         }
 

@@ -167,8 +167,8 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
             identidadeDispositivo = idDispositivo;
             componenteTeoricoSensorPosicao = componenteTeoricoSensorPos;
 
-            // The map layer and its legend are created only once. Later calls reuse them and only
-            // rebuild the search tree.
+            // The map layer and its legend are created only once until FinalizarControlCheckpoint
+            // removes them. Later calls reuse them and only rebuild the search tree.
             if (layerMutavelCheckpoints == null)
             {
                 layerMutavelCheckpoints =  await bus.Send(new CadastrarLayerMutavel(identidadeMapa, LayerType.Pontos)).WithSync();
@@ -191,8 +191,10 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
             if(layerMutavelCheckpoints != null)
             {
                 await bus.Send(new DescadastrarLayerMutavel(layerMutavelCheckpoints)).WithSync();
+                layerMutavelCheckpoints = null;
                 identidadesCheckpoints.Clear();
                 checkPoints.Clear();
+                lastClosestPointIndex = -1;
             }
 
             Dispose();
@@ -264,7 +266,8 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
                     var newDist = Distance2D.Calculate(ref posicaoAtual, nRes.Point.Position).Value;
                     var vecPontos = new Vector2D(posicaoAtual, nRes.Point.Position);
                     var angleToNewChckPnt = new ArcDegree(VectorMath.GetAngle(vecPontos)).ToRadian().Value;
-                    var heandingDiff = estimatedHeading - angleToNewChckPnt;
+                    // Wrapped into [-π, π], so a heading of 350° and a direction of -5° differ by 5°.
+                    var heandingDiff = Math.IEEERemainder(estimatedHeading - angleToNewChckPnt, 2 * Math.PI);
                     
                     // A later candidate replaces the current one only if it is both closer and
                     // better aligned with the heading. Any candidate failing either test rejects
@@ -288,8 +291,9 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
             {
                 var vecPontos = new Vector2D(posicaoAtual, checkPoints[lowestIdx]);
                 var angleToNewChckPnt = new ArcDegree(VectorMath.GetAngle(vecPontos)).ToRadian().Value;
-                // The angle is negated before it is sent as the origin angle.
-                var anguloChckPntMang = new ArcDegree(-angleToNewChckPnt);
+                // The angle is negated and turned back into degrees before it is sent as the origin
+                // angle.
+                var anguloChckPntMang = new Radian(-angleToNewChckPnt).ToArcDegree();
                 var clone = await posicaoAtual.Clone();
                 await bus.Send(new AlterarPosicaoOrigemCarroComSensorPosicao(clone, anguloChckPntMang, true));
                 lastClosestPointIndex = lowestIdx;

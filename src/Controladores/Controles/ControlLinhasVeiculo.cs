@@ -404,7 +404,7 @@ public partial class ControlLinhasVeiculo : IDisposable, INotifyPropertyChanged
                         [(0, Colors.White), (1, Colors.Red)])), cancellationToken);
         }
 
-        for (int i = 0; i < parallelLinesCount; i++)
+        for (int i = 0; i < identidadeLinhasParalelas.Length; i++)
         {
             identidadeLinhasParalelas[i] = await bus.Send(
                 new CadastrarLinhaMutavel(layerMutavelLinhasParalelas, PolyLine2D.Zero, 1, 0), cancellationToken);
@@ -474,14 +474,15 @@ public partial class ControlLinhasVeiculo : IDisposable, INotifyPropertyChanged
             Verify.Operation(aviso == AvisosMapa.Ok, "Erro ao descadastrar layer Linhas Paralelas");
             layerMutavelLinhasParalelas = null;
             // The identity array is replaced so that later draws skip the identities of the layer
-            // that was removed.
-            identidadeLinhasParalelas = new IdentidadeMapaLayerMutavelGeometria[parallelLinesCount];
+            // that was removed. It keeps all 7 slots, whatever line is loaded now.
+            identidadeLinhasParalelas = new IdentidadeMapaLayerMutavelGeometria[7];
         }
 
         if (layerMutavelLinhaCriacao != null)
         {
             AvisosMapa aviso = await bus.Send(new DescadastrarLayerMutavel(layerMutavelLinhaCriacao));
             Verify.Operation(aviso == AvisosMapa.Ok, "Erro ao descadastrar layer linha criação curva");
+            layerMutavelLinhaCriacao = null;
         }
 
         LinhaAbCriada = false;
@@ -973,7 +974,6 @@ public partial class ControlLinhasVeiculo : IDisposable, INotifyPropertyChanged
                     {
                         currentMinDist = distanceToEdge;
                         creatingNewLine = true;
-                        break;
                     }
                 }
 
@@ -994,7 +994,6 @@ public partial class ControlLinhasVeiculo : IDisposable, INotifyPropertyChanged
                     {
                         currentMinDist = distanceToEdge;
                         creatingNewLine = true;
-                        break;
                     }
                 }
 
