@@ -151,7 +151,7 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
                 Verify.Operation(layerMutavelLinhaBordadura != null, "Erro ao cadastrar layer linha bordadura");
 
                 
-                var resp = await bus.Send(new AlterarLegendaMutavel(
+                await bus.Send(new AlterarLegendaMutavel(
                     layerMutavelLinhaBordadura, new LegendaFixa(Colors.Purple, new Paint(1, Colors.Purple))), cancellationToken).WithSync();
             }
                 
@@ -222,7 +222,7 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
             if (Contorno.Area() > 5000)
             {
                 //remove a última linha se for válido
-                var result = await bus.Send(new AlterarLinhaMutavel(identidadeLinhaBordadura!, PolyLine2D.Zero, 0, 0)).WithSync();
+                await bus.Send(new AlterarLinhaMutavel(identidadeLinhaBordadura!, PolyLine2D.Zero, 0, 0)).WithSync();
                 linhaCriacaoBordadura = PolyLine2D.Zero;
                 BordaduraCriada = true;
                 IsBordaduraVisible = true;
@@ -238,7 +238,7 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
         {
             // Requires initialization first; the drawn line is cleared on the map before the local
             // points are dropped.
-            var result = await bus.Send(new AlterarLinhaMutavel(identidadeLinhaBordadura!, PolyLine2D.Zero, 0, 0)).WithSync();
+            await bus.Send(new AlterarLinhaMutavel(identidadeLinhaBordadura!, PolyLine2D.Zero, 0, 0)).WithSync();
             linhaCriacaoBordadura = PolyLine2D.Zero;
             IsBordaduraVisible = true;
             CriandoBordadura = false;
@@ -249,10 +249,9 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
         /// Treats the point coordinates as UTM metres in ZonaUtm and returns geographic
         /// coordinates.
         /// </summary>
-        private Position2D ConvertUtmForGeo(Point2D x) {
-            var position = new PositionUtm2D(new Metre(x.X), new Metre(x.Y));
-            var posicionGeo = position.ToGcs(ZonaUtm);
-            return posicionGeo;
+        private Position2D ConvertUtmForGeo(Point2D ponto) {
+            var position = new PositionUtm2D(new Metre(ponto.X), new Metre(ponto.Y));
+            return position.ToGcs(ZonaUtm);
         }
     }
 }

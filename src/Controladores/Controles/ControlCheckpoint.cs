@@ -151,10 +151,10 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
             }
             
             var posicaoAtual = statusPosicao.Posicao.ToUtm(ZonaUtm).ToMetrePoint();
-            var positionUtm2DAtual = TaskExtensions.RunSync(async () => await result.Value.PosicaoPrecisa.Clone());
+            var posicaoPrecisa = TaskExtensions.RunSync(async () => await result.Value.PosicaoPrecisa.Clone());
             // The correlation between the controller position and the precise position is updated
             // first, and only then is the checkpoint realignment applied.
-            await MudarCorrelacaoDeRealinhamento(bus, componenteTeoricoSensorPosicao, identidadeDispositivo, new PositionUtm2D(posicaoAtual, positionUtm2DAtual));
+            await MudarCorrelacaoDeRealinhamento(bus, componenteTeoricoSensorPosicao, identidadeDispositivo, new PositionUtm2D(posicaoAtual, posicaoPrecisa));
             await RealinharPorCheckpoint(posicaoAtual, statusPosicao.Yaw);
         }
         
@@ -240,22 +240,22 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
             // Converted to radians so it can be compared with the angle toward each candidate,
             // which is also taken in radians.
             var estimatedHeading = heading.ToRadian().Value;
-            NearestNeighbour2D<KdTreePonitElement>.Enumerator enuenumerator = new NearestNeighbour2D<KdTreePonitElement>.Enumerator();
+            NearestNeighbour2D<KdTreePonitElement>.Enumerator enumerator = new NearestNeighbour2D<KdTreePonitElement>.Enumerator();
             NeighbourResult<KdTreePonitElement> nRes = new NeighbourResult<KdTreePonitElement>();
 
-            nodes.GetKNearestNeighbours(ref enuenumerator, ref posicaoAtual, 3);
+            nodes.GetKNearestNeighbours(ref enumerator, ref posicaoAtual, 3);
 
-            enuenumerator.Reset();
-            var lowestHeaderDist = double.MaxValue;
+            enumerator.Reset();
+            var lowestHeadingDiff = double.MaxValue;
             var lowestPointDist = double.MaxValue;
             // -2 means no neighbour has been seen yet. -1 means a later neighbour failed the test,
             // which blocks realignment for this call.
             var lowestIdx = -2;
 
-            while (enuenumerator.MoveNext(ref nRes))
+            while (enumerator.MoveNext(ref nRes))
             {
                 // The first neighbour returned becomes the baseline on distance alone. Its heading
-                // difference is not measured, so lowestHeaderDist stays at MaxValue.
+                // difference is not measured, so lowestHeadingDiff stays at MaxValue.
                 if (lowestIdx == -2)
                 {
                     lowestPointDist = Distance2D.Calculate(ref posicaoAtual, nRes.Point.Position).Value;
@@ -267,15 +267,15 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
                     var vecPontos = new Vector2D(posicaoAtual, nRes.Point.Position);
                     var angleToNewChckPnt = new ArcDegree(VectorMath.GetAngle(vecPontos)).ToRadian().Value;
                     // Wrapped into [-π, π], so a heading of 350° and a direction of -5° differ by 5°.
-                    var heandingDiff = Math.IEEERemainder(estimatedHeading - angleToNewChckPnt, 2 * Math.PI);
+                    var headingDiff = Math.IEEERemainder(estimatedHeading - angleToNewChckPnt, 2 * Math.PI);
                     
                     // A later candidate replaces the current one only if it is both closer and
                     // better aligned with the heading. Any candidate failing either test rejects
                     // the whole search instead of simply being skipped.
-                    if (System.Math.Abs(heandingDiff) < lowestHeaderDist && newDist < lowestPointDist)
+                    if (Math.Abs(headingDiff) < lowestHeadingDiff && newDist < lowestPointDist)
                     {
                         lowestIdx = (int)nRes.Point.Id;
-                        lowestHeaderDist = System.Math.Abs(heandingDiff);
+                        lowestHeadingDiff = Math.Abs(headingDiff);
                         lowestPointDist = newDist;
                     }
                     else
@@ -293,9 +293,9 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
                 var angleToNewChckPnt = new ArcDegree(VectorMath.GetAngle(vecPontos)).ToRadian().Value;
                 // The angle is negated and turned back into degrees before it is sent as the origin
                 // angle.
-                var anguloChckPntMang = new Radian(-angleToNewChckPnt).ToArcDegree();
+                var anguloOrigem = new Radian(-angleToNewChckPnt).ToArcDegree();
                 var clone = await posicaoAtual.Clone();
-                await bus.Send(new AlterarPosicaoOrigemCarroComSensorPosicao(clone, anguloChckPntMang, true));
+                await bus.Send(new AlterarPosicaoOrigemCarroComSensorPosicao(clone, anguloOrigem, true));
                 lastClosestPointIndex = lowestIdx;
             }
         }
@@ -316,8 +316,8 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
                 return;
             }
 
-            var redo = await result.Value.UpgradeNotificationAsync(OperationContext.Empty).WithSync(true);
-            if (redo.HasFailure)
+            var resultadoUpgrade = await result.Value.UpgradeNotificationAsync(OperationContext.Empty).WithSync(true);
+            if (resultadoUpgrade.HasFailure)
             {
                 return;
             }

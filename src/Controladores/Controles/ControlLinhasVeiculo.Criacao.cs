@@ -58,7 +58,7 @@ public partial class ControlLinhasVeiculo
         linhaAbGeopolyline = geometria;
         linhaAbPolyline = UtmConversions.ToUtm(ref geometria, ZonaUtm).ToMetrePolyLine();
 
-        await ShowPointsAandB().WithSync();
+        await SimplifyAndExtendAbLine().WithSync();
         await CriarLinhasParalelas(false).WithSync();
     }
 

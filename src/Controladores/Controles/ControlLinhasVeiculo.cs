@@ -36,7 +36,7 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
 public partial class ControlLinhasVeiculo : IDisposable, INotifyPropertyChanged
 {
 
-    public EventHandler<ValueTuple<String, String> >? ShowPopupErro;
+    public EventHandler<(string, string)>? ShowPopupErro;
     #region Fields
 
     private readonly Bus bus;
@@ -367,7 +367,7 @@ public partial class ControlLinhasVeiculo : IDisposable, INotifyPropertyChanged
         await GravarPontoCriacao(statusPosicao).WithSync();
         // Position updates are ignored while lines are loading. They are also ignored when no AB
         // line exists, unless the free-curve menu or automatic free-curve creation is active.
-        await (LoadingLines || !LinhaAbCriada && !(MenuTipoLinhaSelecionado == TipoLinha.CurvaLivre) &&
+        await (LoadingLines || !LinhaAbCriada && MenuTipoLinhaSelecionado != TipoLinha.CurvaLivre &&
             !criacaoCurvaLivreAutomatica
             ? Task.CompletedTask
             : FindSelectedLine(statusPosicao));
@@ -574,9 +574,9 @@ public partial class ControlLinhasVeiculo : IDisposable, INotifyPropertyChanged
 
         var point = UtmConversions.ToUtm(ref position, ZonaUtm).ToMetrePoint();
 
-        var posicao = UtmConversions.ToUtm(ref line, ZonaUtm).ToMetrePolyLine();
+        var linhaUtm = UtmConversions.ToUtm(ref line, ZonaUtm).ToMetrePolyLine();
         double distMinima = double.MaxValue;
-        foreach (var ponto in posicao)
+        foreach (var ponto in linhaUtm)
         {
             var distFromPoint = point.Distance(ponto);
             if (distFromPoint < distMinima)
@@ -599,9 +599,9 @@ public partial class ControlLinhasVeiculo : IDisposable, INotifyPropertyChanged
         parallelLinesCount = novoNomeDaLinha.Contains("Livre", StringComparison.InvariantCulture) ? 3 : 7;
 
         linhaAbGeopolyline = line;
-        linhaAbPolyline = posicao;
+        linhaAbPolyline = linhaUtm;
 
-        await ShowPointsAandB().NoSync();
+        await SimplifyAndExtendAbLine().NoSync();
 
         // Lines are built without drawing. CreateMissingLines draws them after it has added any
         // lines needed to reach the vehicle.
@@ -668,7 +668,7 @@ public partial class ControlLinhasVeiculo : IDisposable, INotifyPropertyChanged
 
         // In free-curve mode, existing parallel lines stay in place unless forceClear is set. This
         // lets a new curve be recorded while the old lines are still followed.
-        if (MenuTipoLinhaSelecionado != TipoLinha.CurvaLivre  | forceClear)
+        if (MenuTipoLinhaSelecionado != TipoLinha.CurvaLivre || forceClear)
         {
             LineNumber = 0;
             LinhaAbCriada = false;
@@ -690,8 +690,7 @@ public partial class ControlLinhasVeiculo : IDisposable, INotifyPropertyChanged
         for (int i = 0; i < linhas.Length; i++)
         {
             // Converte de geográfico para UTM
-            var linhaUtm = UtmConversions.ToUtm(ref linhas[i],ZonaUtm);
-            var linha = linhaUtm.ToMetrePolyLine();
+            var linha = UtmConversions.ToUtm(ref linhas[i], ZonaUtm).ToMetrePolyLine();
             CreateAndRegisterTranslatedLine(linha, i);
         }
 
@@ -707,7 +706,7 @@ public partial class ControlLinhasVeiculo : IDisposable, INotifyPropertyChanged
 
     #region Metodos Privados
 
-    private async Task ShowPointsAandB()
+    private async Task SimplifyAndExtendAbLine()
     {
         linhaAbPolyline = linhaAbPolyline.SimplifyPolyLine2D(distanciaSimplifyMeter, _deltaAngulo);
 
@@ -809,18 +808,17 @@ public partial class ControlLinhasVeiculo : IDisposable, INotifyPropertyChanged
 
         if (!LinhaAbCriada)
         {
-            if(!(MenuTipoLinhaSelecionado == TipoLinha.CurvaLivre))
+            if (MenuTipoLinhaSelecionado != TipoLinha.CurvaLivre)
                 DistanceToSelectedLine = 0;
             return;
         }
 
         //Faz conversão da coordenada para posição utm e retorna o ponto
         var posicao = statusPosicao.Posicao;
-        var point = UtmConversions.ToUtm(ref posicao, ZonaUtm);
-        var newPoint = point.ToMetrePoint();
+        var pontoVeiculo = UtmConversions.ToUtm(ref posicao, ZonaUtm).ToMetrePoint();
 
         // Busca KD-Tree
-        var results = nodes.NearestNeighbours(newPoint, 10,
+        var results = nodes.NearestNeighbours(pontoVeiculo, 10,
             DistanciaEntreLinhas * (1.1f + (MenuTipoLinhaSelecionado == TipoLinha.CurvaLivre ? 3 : 7)));
         if (!results.Any())
         {
@@ -843,14 +841,14 @@ public partial class ControlLinhasVeiculo : IDisposable, INotifyPropertyChanged
             // The tree stores only the start vertex of each segment, so the edge runs from that
             // vertex to the next vertex on the same segmented line.
             var edge = new Edge2D(allSegmentedLines[lineID][indexPoint], allSegmentedLines[lineID][indexPoint + 1]);
-            double diff = VeiculoExtensions.MinDistancePointEdgeAbsolute(newPoint, edge);
+            double diff = VeiculoExtensions.MinDistancePointEdgeAbsolute(pontoVeiculo, edge);
 
             // Segments are compared by their absolute distance. The signed distance is computed
             // only for a segment that wins, so minDiff keeps the sign of the closest segment.
             if (Math.Abs(minDiff) > Math.Abs(diff))
             {
                 // Distância assinada (com sinal) usando Heading
-                minDiff = DistancePointSegment(newPoint, edge, statusPosicao.Heading.AbsAngle());
+                minDiff = DistancePointSegment(pontoVeiculo, edge, statusPosicao.Heading.AbsAngle());
                 closest = lineID;
             }
         }
@@ -927,10 +925,10 @@ public partial class ControlLinhasVeiculo : IDisposable, INotifyPropertyChanged
         // added in bulk.
         synchronizationContext.Send(_ => LoadingLines = true, null);
 
-        var maxLineIndexToNumber = lineIndexToNumber.Max(x => x.Value);
+        var maxLineNumber = lineIndexToNumber.Max(x => x.Value);
         var minDistMax = double.MaxValue;
         //Calcula a distancia da linha de maior número
-        foreach (var vertex in allSegmentedLines[lineNumberToLineIndex[maxLineIndexToNumber]])
+        foreach (var vertex in allSegmentedLines[lineNumberToLineIndex[maxLineNumber]])
         {
             var distancePointVertex = point.Distance(vertex);
             if (distancePointVertex < minDistMax)
@@ -938,9 +936,9 @@ public partial class ControlLinhasVeiculo : IDisposable, INotifyPropertyChanged
                 minDistMax = distancePointVertex;
             }
         }
-        var minLineIndexToNumber = lineIndexToNumber.Min(x => x.Value);
+        var minLineNumber = lineIndexToNumber.Min(x => x.Value);
         var minDistMin = double.MaxValue;
-        foreach (var vertex in allSegmentedLines[lineNumberToLineIndex[minLineIndexToNumber]])
+        foreach (var vertex in allSegmentedLines[lineNumberToLineIndex[minLineNumber]])
         {
             var distancePointVertex = point.Distance(vertex);
             if (distancePointVertex < minDistMin)
@@ -959,13 +957,13 @@ public partial class ControlLinhasVeiculo : IDisposable, INotifyPropertyChanged
             var oldDist = currentMinDist;
             if (useMax)
             {
-                float distance = DistanciaEntreLinhas * (maxLineIndexToNumber + 1);
+                float distance = DistanciaEntreLinhas * (maxLineNumber + 1);
                 var nextLineUtm = VeiculoExtensions.TranslatePolyline(this.linhaAbExtended, distance);
-                CreateAndRegisterTranslatedLine(nextLineUtm, maxLineIndexToNumber + 1);
+                CreateAndRegisterTranslatedLine(nextLineUtm, maxLineNumber + 1);
                 // This segmented copy is used only to measure distance to the point. The
                 // registered copy was already segmented inside CreateAndRegisterTranslatedLine.
                 var segmentedLine = nextLineUtm.SegmentPolyline(SegmentDistance);
-                selectedIndex = lineNumberToLineIndex[maxLineIndexToNumber + 1];
+                selectedIndex = lineNumberToLineIndex[maxLineNumber + 1];
                 //Verifica se a nova linha criada ficou mais próxima do ponto
                 foreach (var edge in VeiculoExtensions.GetEdgesFromPolyline(segmentedLine))
                 {
@@ -977,15 +975,15 @@ public partial class ControlLinhasVeiculo : IDisposable, INotifyPropertyChanged
                     }
                 }
 
-                maxLineIndexToNumber++;
+                maxLineNumber++;
             }
             else
             {
-                var distance = DistanciaEntreLinhas * (minLineIndexToNumber - 1);
+                var distance = DistanciaEntreLinhas * (minLineNumber - 1);
                 var nextLineUtm = VeiculoExtensions.TranslatePolyline(this.linhaAbExtended, distance);
-                CreateAndRegisterTranslatedLine(nextLineUtm, minLineIndexToNumber - 1);
+                CreateAndRegisterTranslatedLine(nextLineUtm, minLineNumber - 1);
                 var segmentedLine = nextLineUtm.SegmentPolyline(SegmentDistance);
-                selectedIndex = lineNumberToLineIndex[minLineIndexToNumber - 1];
+                selectedIndex = lineNumberToLineIndex[minLineNumber - 1];
                 //Verifica se a nova linha criada ficou mais próxima do ponto
                 foreach (var edge in VeiculoExtensions.GetEdgesFromPolyline(segmentedLine))
                 {
@@ -997,7 +995,7 @@ public partial class ControlLinhasVeiculo : IDisposable, INotifyPropertyChanged
                     }
                 }
 
-                minLineIndexToNumber--;
+                minLineNumber--;
             }
 
             // The loop stops when a new line brings the point no closer, or improves by less than
@@ -1016,17 +1014,17 @@ public partial class ControlLinhasVeiculo : IDisposable, INotifyPropertyChanged
             {
                 if (useMax)
                 {
-                    float distance = DistanciaEntreLinhas * (maxLineIndexToNumber + 1);
+                    float distance = DistanciaEntreLinhas * (maxLineNumber + 1);
                     var nextLineUtm = VeiculoExtensions.TranslatePolyline(this.linhaAbExtended, distance);
-                    CreateAndRegisterTranslatedLine(nextLineUtm, maxLineIndexToNumber + 1);
-                    maxLineIndexToNumber++;
+                    CreateAndRegisterTranslatedLine(nextLineUtm, maxLineNumber + 1);
+                    maxLineNumber++;
                 }
                 else
                 {
-                    var distance = DistanciaEntreLinhas * (minLineIndexToNumber - 1);
+                    var distance = DistanciaEntreLinhas * (minLineNumber - 1);
                     var nextLineUtm = VeiculoExtensions.TranslatePolyline(this.linhaAbExtended, distance);
-                    CreateAndRegisterTranslatedLine(nextLineUtm, minLineIndexToNumber - 1);
-                    minLineIndexToNumber--;
+                    CreateAndRegisterTranslatedLine(nextLineUtm, minLineNumber - 1);
+                    minLineNumber--;
                 }
             }
         }
@@ -1083,11 +1081,11 @@ public partial class ControlLinhasVeiculo : IDisposable, INotifyPropertyChanged
 
         for (int i = 0; i < displayedLines.Length; i++)
         {
-            var identidadeMapaLayerMutavel = identidadeLinhasParalelas[i];
-            if (identidadeMapaLayerMutavel != null)
+            var identidadeLinhaParalela = identidadeLinhasParalelas[i];
+            if (identidadeLinhaParalela != null)
             {
                 await bus.Send(new AlterarLinhaMutavel(
-                    identidadeMapaLayerMutavel,
+                    identidadeLinhaParalela,
                     displayedLines[i],
                     0.3f,
                     i == parallelLinesCount / 2 ? 1 : 0)).WithSync();
@@ -1174,8 +1172,7 @@ public partial class ControlLinhasVeiculo : IDisposable, INotifyPropertyChanged
 
         // The final negation gives the documented convention: negative means left of the line,
         // positive means right.
-        var res = -dist;
-        return res;
+        return -dist;
     }
 
     #endregion
@@ -1238,14 +1235,14 @@ public partial class ControlLinhasVeiculo : IDisposable, INotifyPropertyChanged
     /// <summary>
     /// Converte ponto UTM para geográfico
     /// </summary>
-    private Position2D ConvertUtmToGeographic(Point2D x)
+    private Position2D ConvertUtmToGeographic(Point2D ponto)
     {
-        var posicaoUtm = new PositionUtm2D(new Metre(x.X), new Metre(x.Y));
+        var posicaoUtm = new PositionUtm2D(new Metre(ponto.X), new Metre(ponto.Y));
         return UtmConversions.ToGcs(ref posicaoUtm, ZonaUtm);
     }
-    private Position2D ConvertCompleteUtmToGeographic(Point2D x)
+    private Position2D ConvertCompleteUtmToGeographic(Point2D ponto)
     {
-        var posicaoUtm = new PositionUtm2D(new Metre(x.X), new Metre(x.Y));
+        var posicaoUtm = new PositionUtm2D(new Metre(ponto.X), new Metre(ponto.Y));
         return ZonaUtm.ConvertUtmToGeo(ref posicaoUtm);
     }
 
