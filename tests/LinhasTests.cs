@@ -407,9 +407,9 @@ public class VeiculoExtensionsTests
     public void Distancias_QuadradoAoSegmento_LadoPeloRumo()
     {
         var (o, leste) = (new Point2D(0, 0), new Point2D(10, 0));
-        Assert.Equal(16, new Point2D(3, 4).DistanceToSegment(o, leste), 6);
-        Assert.Equal(25, new Point2D(13, 4).DistanceToSegment(o, leste), 6);
-        Assert.Equal(25, new Point2D(3, 4).DistanceToSegment(o, o), 6);
+        Assert.Equal(16, new Point2D(3, 4).SquaredDistanceToSegment(o, leste), 6);
+        Assert.Equal(25, new Point2D(13, 4).SquaredDistanceToSegment(o, leste), 6);
+        Assert.Equal(25, new Point2D(3, 4).SquaredDistanceToSegment(o, o), 6);
         Assert.Equal(3, new Point2D(5, -3).MinDistancePointEdgeAbsolute(new Edge2D(o, leste)), 6);
 
         // Negative = left of the line as seen along the heading.

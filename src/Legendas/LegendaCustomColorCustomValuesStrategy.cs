@@ -12,11 +12,11 @@ public class LegendaCustomColorCustomValuesStrategy : LegendWithPaint
     private readonly SortedList<int, Color> colorRanges = new SortedList<int, Color>();
     private List<ColorRange> ranges = new List<ColorRange>();
 
-    public LegendaCustomColorCustomValuesStrategy(Color colorDefault, params IEnumerable<(int value, Color color)> value)
+    public LegendaCustomColorCustomValuesStrategy(Color colorDefault, params IEnumerable<(int value, Color color)> values)
     {
         this.colorDefault = colorDefault;
 
-        BuildRanges(value);
+        BuildRanges(values);
         InitializeColorRanges();
     }
 

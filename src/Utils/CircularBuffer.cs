@@ -185,12 +185,12 @@ public class CircularBuffer<T> : IEnumerable<T>
     {
         if (array != null)
         {
-            T[] array = new T[this.Length];
+            T[] copy = new T[this.Length];
             for (int i = 0; i < this.Length; i++)
             {
-                array[i] = this[i];
+                copy[i] = this[i];
             }
-            return array;
+            return copy;
         }
 
         // Only reachable with a null array, and then it returns Length default values.

@@ -29,36 +29,36 @@ public static partial class VeiculoExtensions
     /// </summary>
     public static double DistancePointSegment(this Point2D point, Edge2D edge, ArcDegree heading)
     {
-        var v2 = new Vector2D(edge.StartPoint, edge.EndPoint);
-        v2 = v2.Normalize();
+        var direction = new Vector2D(edge.StartPoint, edge.EndPoint);
+        direction = direction.Normalize();
         var dist = edge.SegmentOf().DistanceFromPointNormal(point);
         // A heading below 0 matches no case and returns the raw distance negated. A heading at 270
         // or above includes values over 360.
         switch (heading.Value)
         {
             case >= 0 and < 90:
-                if (Math.Abs(v2.X) > Math.Abs(v2.Y))
-                    dist = -1 * Math.Sign(v2.X) * dist;
+                if (Math.Abs(direction.X) > Math.Abs(direction.Y))
+                    dist = -1 * Math.Sign(direction.X) * dist;
                 else
-                    dist = -1 * Math.Sign(v2.Y) * dist;
+                    dist = -1 * Math.Sign(direction.Y) * dist;
                 break;
             case >= 90 and < 180:
-                if (Math.Abs(v2.X) > Math.Abs(v2.Y))
-                    dist = -1 * Math.Sign(v2.X) * dist;
+                if (Math.Abs(direction.X) > Math.Abs(direction.Y))
+                    dist = -1 * Math.Sign(direction.X) * dist;
                 else
-                    dist = Math.Sign(v2.Y) * dist;
+                    dist = Math.Sign(direction.Y) * dist;
                 break;
             case >= 180 and < 270:
-                if (Math.Abs(v2.X) > Math.Abs(v2.Y))
-                    dist = Math.Sign(v2.X) * dist;
+                if (Math.Abs(direction.X) > Math.Abs(direction.Y))
+                    dist = Math.Sign(direction.X) * dist;
                 else
-                    dist = Math.Sign(v2.Y) * dist;
+                    dist = Math.Sign(direction.Y) * dist;
                 break;
             case >= 270:
-                if (Math.Abs(v2.X) > Math.Abs(v2.Y))
-                    dist = Math.Sign(v2.X) * dist;
+                if (Math.Abs(direction.X) > Math.Abs(direction.Y))
+                    dist = Math.Sign(direction.X) * dist;
                 else
-                    dist = -1 * Math.Sign(v2.Y) * dist;
+                    dist = -1 * Math.Sign(direction.Y) * dist;
                 break;
         }
 
@@ -104,21 +104,19 @@ public static partial class VeiculoExtensions
     {
         // Needs at least two points. The line is centred on the last point and runs along the
         // normal of the last segment.
-        var lastPoint2 = polyline[polyline.Length - 2];
-        var lastPoint1 = polyline[polyline.Length - 1];
+        var penultimatePoint = polyline[polyline.Length - 2];
+        var lastPoint = polyline[polyline.Length - 1];
 
-        var v = new Vector2D(lastPoint2, lastPoint1).Normalize();
+        var v = new Vector2D(penultimatePoint, lastPoint).Normalize();
 
         // Rotating by +90° makes leftPoint the left side relative to the direction of travel.
         var vPerpendicular = new Vector2D(-v.Y, v.X);
 
-        var leftPoint = new Point2D(lastPoint1.X + vPerpendicular.X * 2500, lastPoint1.Y + vPerpendicular.Y * 2500);
-        var rightPoint = new Point2D(lastPoint1.X - vPerpendicular.X * 2500, lastPoint1.Y - vPerpendicular.Y * 2500);
+        var leftPoint = new Point2D(lastPoint.X + vPerpendicular.X * 2500, lastPoint.Y + vPerpendicular.Y * 2500);
+        var rightPoint = new Point2D(lastPoint.X - vPerpendicular.X * 2500, lastPoint.Y - vPerpendicular.Y * 2500);
 
         var points = new Point2D[] { leftPoint, rightPoint };
-        var abLine = new PolyLine2D(points);
-
-        return abLine;
+        return new PolyLine2D(points);
     }
 
     /// <summary>
@@ -131,38 +129,37 @@ public static partial class VeiculoExtensions
         if (polyLine2D.Points.Count <= 2)
             return polyLine2D;
 
-        var punctualQuality = new List<Point2D>();
+        var distinctPoints = new List<Point2D>();
 
         foreach (var point in polyLine2D.Points)
         {
-            var currentPoint = point;
             // Consecutive duplicate points are removed first so that no zero-length vector reaches
             // Atan2.
-            if (punctualQuality.Count == 0 || punctualQuality[punctualQuality.Count - 1].Distance(currentPoint) > 0.000001)
+            if (distinctPoints.Count == 0 || distinctPoints[distinctPoints.Count - 1].Distance(point) > 0.000001)
             {
-                punctualQuality.Add(currentPoint);
+                distinctPoints.Add(point);
             }
         }
 
-        if (punctualQuality.Count <= 2)
+        if (distinctPoints.Count <= 2)
         {
-            return new PolyLine2D(punctualQuality, false);
+            return new PolyLine2D(distinctPoints, false);
         }
 
         var simplified = new List<Point2D>();
-        simplified.Add(punctualQuality[0]);
+        simplified.Add(distinctPoints[0]);
 
         var angleThreshold = deltaAngle.Value * (Math.PI / 180.0); // converte para radianos
         // Vértices com desvio acima de 120° são descartados
-        var neverDiscardAngle = 120.0 * (Math.PI / 180.0);
+        var maxTurnAngle = 120.0 * (Math.PI / 180.0);
 
-        for (int i = 1; i < punctualQuality.Count - 1; i++)
+        for (int i = 1; i < distinctPoints.Count - 1; i++)
         {
             // Distance and direction are measured from the last kept point, not from the raw
             // previous point, so skipped points do not reset the test.
             var prev = simplified[simplified.Count - 1];
-            var curr = punctualQuality[i];
-            var next = punctualQuality[i + 1];
+            var curr = distinctPoints[i];
+            var next = distinctPoints[i + 1];
 
             if (prev.Distance(curr) <= Math.Max(simplifyDistance, 0.000_001))
                 continue; // distância mínima atingida
@@ -179,7 +176,7 @@ public static partial class VeiculoExtensions
                 delta = 2 * Math.PI - delta;
 
             // Descarta desvios acima de 120°
-            if (delta > neverDiscardAngle)
+            if (delta > maxTurnAngle)
                 continue;
 
             if (delta > angleThreshold)
@@ -187,12 +184,12 @@ public static partial class VeiculoExtensions
         }
 
         // Garante o último ponto, removendo o anterior se estiver muito perto dele
-        if (simplified.Count > 1 && simplified[simplified.Count - 1].Distance(punctualQuality[punctualQuality.Count - 1]) <= Math.Max(simplifyDistance, 0.000_001))
+        if (simplified.Count > 1 && simplified[simplified.Count - 1].Distance(distinctPoints[distinctPoints.Count - 1]) <= Math.Max(simplifyDistance, 0.000_001))
             simplified.RemoveAt(simplified.Count - 1);
 
         // Adds the final point unless the kept tail already coincides with it.
-        if (simplified.Count == 0 || simplified[simplified.Count - 1].Distance(punctualQuality[punctualQuality.Count - 1]) > 0.000_001)
-            simplified.Add(punctualQuality[punctualQuality.Count - 1]);
+        if (simplified.Count == 0 || simplified[simplified.Count - 1].Distance(distinctPoints[distinctPoints.Count - 1]) > 0.000_001)
+            simplified.Add(distinctPoints[distinctPoints.Count - 1]);
 
         return new PolyLine2D(simplified, false);
     }
@@ -207,27 +204,26 @@ public static partial class VeiculoExtensions
         if (polyLine2D.Points.Count <= 2)
             return polyLine2D;
 
-        var punctualQuality = new List<Point2D>();
+        var distinctPoints = new List<Point2D>();
 
         foreach (var point in polyLine2D.Points)
         {
-            var currentPoint = point;
-            if (punctualQuality.Count == 0 || punctualQuality[punctualQuality.Count - 1].Distance(currentPoint) > 0.000001)
+            if (distinctPoints.Count == 0 || distinctPoints[distinctPoints.Count - 1].Distance(point) > 0.000001)
             {
-                punctualQuality.Add(currentPoint);
+                distinctPoints.Add(point);
             }
         }
 
-        if (punctualQuality.Count <= 2)
+        if (distinctPoints.Count <= 2)
         {
-            return new PolyLine2D(punctualQuality, false);
+            return new PolyLine2D(distinctPoints, false);
         }
 
         var simplified = new List<Point2D>();
-        simplified.Add(punctualQuality[0]);
+        simplified.Add(distinctPoints[0]);
 
         var angleThreshold = deltaAngle.Value * (Math.PI / 180.0); // converte para radianos
-        var neverDiscardAngle = 120.0 * (Math.PI / 180.0);
+        var maxTurnAngle = 120.0 * (Math.PI / 180.0);
         const double maxOrientationChangeRad = 178.0 * (Math.PI / 180.0);
         const double orientationWindow = 0.0001;
 
@@ -235,11 +231,11 @@ public static partial class VeiculoExtensions
         int currentOrientation = 0;
         bool stoppedByCurvature = false;
 
-        for (int i = 1; i < punctualQuality.Count - 1; i++)
+        for (int i = 1; i < distinctPoints.Count - 1; i++)
         {
             var prev = simplified[simplified.Count - 1];
-            var curr = punctualQuality[i];
-            var next = punctualQuality[i + 1];
+            var curr = distinctPoints[i];
+            var next = distinctPoints[i + 1];
 
             if (prev.Distance(curr) <= Math.Max(simplifyDistance, 0.000_001))
                 continue;
@@ -250,7 +246,7 @@ public static partial class VeiculoExtensions
             double absTurnAngle = Math.Abs(turnAngle);
 
             // 1. CORTE POR ÂNGULO VÉRTICE
-            if (absTurnAngle > neverDiscardAngle)
+            if (absTurnAngle > maxTurnAngle)
                 continue;
 
             // 2. CORTE POR ORIENTAÇÃO (ZIG-ZAG)
@@ -287,11 +283,11 @@ public static partial class VeiculoExtensions
         // FINALIZAÇÃO Adiciona o último ponto se necessário. REDUÇÃO (SIMPLIFICAÇÃO) do último, se muito perto do ponto anterior
         if (!stoppedByCurvature)
         {
-            if (simplified.Count > 1 && simplified[simplified.Count - 1].Distance(punctualQuality[punctualQuality.Count - 1]) <= Math.Max(simplifyDistance, 0.000_001))
+            if (simplified.Count > 1 && simplified[simplified.Count - 1].Distance(distinctPoints[distinctPoints.Count - 1]) <= Math.Max(simplifyDistance, 0.000_001))
                 simplified.RemoveAt(simplified.Count - 1);
 
-            if (simplified.Count == 0 || simplified[simplified.Count - 1].Distance(punctualQuality[punctualQuality.Count - 1]) > 0.000_001)
-                simplified.Add(punctualQuality[punctualQuality.Count - 1]);
+            if (simplified.Count == 0 || simplified[simplified.Count - 1].Distance(distinctPoints[distinctPoints.Count - 1]) > 0.000_001)
+                simplified.Add(distinctPoints[distinctPoints.Count - 1]);
         }
 
         return new PolyLine2D(simplified, false);
@@ -301,7 +297,7 @@ public static partial class VeiculoExtensions
     /// Returns the squared distance to the closest point on the segment; take the square root
     /// before comparing it with a length.
     /// </summary>
-    public static double DistanceToSegment(this Point2D point, Point2D lineStart, Point2D lineEnd)
+    public static double SquaredDistanceToSegment(this Point2D point, Point2D lineStart, Point2D lineEnd)
     {
         var abX = lineEnd.X - lineStart.X;
         var abY = lineEnd.Y - lineStart.Y;
@@ -322,9 +318,9 @@ public static partial class VeiculoExtensions
         return (dx * dx + dy * dy);
     }
 
-    public static double DistanceToSegment(this Point2D point, Edge2D edge)
+    public static double SquaredDistanceToSegment(this Point2D point, Edge2D edge)
     {
-        return DistanceToSegment(point, edge.StartPoint, edge.EndPoint);
+        return SquaredDistanceToSegment(point, edge.StartPoint, edge.EndPoint);
     }
 
     private static bool TryGetIntersection(Point2D p1, Point2D p2, Point2D p3, Point2D p4, out Point2D intersection)
@@ -379,7 +375,7 @@ public static partial class VeiculoExtensions
             return polyline;
 
         // Cria listas para ponta inicial e final
-        var front = polyline.Points.AsEnumerable().Reverse().ToList(); // Agora, o front[0] = polyline.FirstPoint
+        var front = polyline.Points.AsEnumerable().Reverse().ToList(); // Agora, o front termina em polyline.FirstPoint
         var extFront = GetCurveExtensions(front, extensionDistance, maxAngle, step);
         // The start extension is generated walking outward, so it is flipped to keep the result in
         // path order.

@@ -967,7 +967,7 @@ public partial class ControlLinhasVeiculo : IDisposable, INotifyPropertyChanged
                 //Verifica se a nova linha criada ficou mais próxima do ponto
                 foreach (var edge in VeiculoExtensions.GetEdgesFromPolyline(segmentedLine))
                 {
-                    var distanceToEdge = Math.Sqrt(VeiculoExtensions.DistanceToSegment(point, edge));
+                    var distanceToEdge = Math.Sqrt(VeiculoExtensions.SquaredDistanceToSegment(point, edge));
                     if (distanceToEdge < currentMinDist)
                     {
                         currentMinDist = distanceToEdge;
@@ -987,7 +987,7 @@ public partial class ControlLinhasVeiculo : IDisposable, INotifyPropertyChanged
                 //Verifica se a nova linha criada ficou mais próxima do ponto
                 foreach (var edge in VeiculoExtensions.GetEdgesFromPolyline(segmentedLine))
                 {
-                    var distanceToEdge = Math.Sqrt(VeiculoExtensions.DistanceToSegment(point, edge));
+                    var distanceToEdge = Math.Sqrt(VeiculoExtensions.SquaredDistanceToSegment(point, edge));
                     if (distanceToEdge < currentMinDist)
                     {
                         currentMinDist = distanceToEdge;

@@ -26,7 +26,7 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
             {
                 // The nearest edge of the line gives the signed side distance: negative when the
                 // vehicle is left of the line, as seen along the heading.
-                var aresta = linhaSelecionada.GetEdgesFromPolyline().MinBy(x => posicao.DistanceToSegment(x));
+                var aresta = linhaSelecionada.GetEdgesFromPolyline().MinBy(x => posicao.SquaredDistanceToSegment(x));
                 var distancia = posicao.DistancePointSegment(aresta, heading.AbsAngle());
 
                 await MudarCorrelacaoDeRealinhamento(new PositionUtm2D(new Metre(distancia), Metre.Zero), DirecaoDeRealinhamento.Centro).NoSync();
