@@ -28,7 +28,6 @@ using Solribex.Mathematics.Model.Dimensions.Time;
 using Solribex.Mathematics.Model.Geographic;
 using Solribex.Mathematics.Model.Geometry.DoublePrecision;
 using Solribex.Validation;
-using static Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao.Cadastro.ModeloControladorNavegacao;
 
 namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao.Cadastro;
 
@@ -74,7 +73,7 @@ public abstract class ModeloControladorNavegacao : ModeloControladorGenerico<Met
         await this.TrocarLayerContinua(mapaIdentidade, FabricaIdentidadeSensorNavegacao.DistanciaLinha, cancellationToken).WithSync();
 
         // The legend is fixed, with one colour and no value scale. The send result is not checked.
-        AvisosMapa resultLegenda = await Bus.Send(new AlterarLegendaImutavel(LayerContinua,
+        await Bus.Send(new AlterarLegendaImutavel(LayerContinua,
                         new LegendaFixa(new Color(150, 118, 253, 158), new Paint(0, new Color(0,  118,  253,  158), true))), cancellationToken).WithSync();
     }
     protected override Task FinalizarMapaEspecifico(CancellationToken cancellationToken)
@@ -241,13 +240,13 @@ public abstract class ModeloControladorNavegacao : ModeloControladorGenerico<Met
     private async Task ObterVelocidadeMinima(CancellationToken cancellationToken)
     {
         var solicitante = DispositivoControlando.Identidade.IdentidadeDispositivo;
-        Result<SensorPosicao, AvisosSensorPosicao> consulta1 = await Bus
+        Result<SensorPosicao, AvisosSensorPosicao> resultadoSensorPosicao = await Bus
                    .Send(new ObterSensorPosicao(solicitante, DispositivoControlando.ComponenteTeoricoSensorPosicao.IdentidadeComponente, true, true), cancellationToken).NoSync();
-        if (!consulta1.TryGetValue(out SensorPosicao? sensorPosicao, out AvisosSensorPosicao avisosSensorPosicao))
+        if (!resultadoSensorPosicao.TryGetValue(out SensorPosicao? sensorPosicao, out AvisosSensorPosicao avisosSensorPosicao))
         {
-            Result<SensorPosicaoPreciso, AvisosSensorPosicaoPreciso> consulta2 = await Bus
+            Result<SensorPosicaoPreciso, AvisosSensorPosicaoPreciso> resultadoSensorPosicaoPreciso = await Bus
                    .Send(new ObterSensorPosicaoPreciso(solicitante, DispositivoControlando.ComponenteTeoricoSensorPosicao.IdentidadeComponente, true, true), cancellationToken).NoSync();
-            if (!consulta2.TryGetValue(out SensorPosicaoPreciso? sensorPosicaoPreciso, out AvisosSensorPosicaoPreciso avisosSensorPosicaoPreciso))
+            if (!resultadoSensorPosicaoPreciso.TryGetValue(out SensorPosicaoPreciso? sensorPosicaoPreciso, out AvisosSensorPosicaoPreciso avisosSensorPosicaoPreciso))
                 return;
             VelocidadeMinima = sensorPosicaoPreciso.Configuracao.VelocidadeMinima;
         }

@@ -62,7 +62,7 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
         /// <summary>
         /// Objecto para Indicadores de outras seções diferentes da atual
         /// </summary>
-        private IndicadoresNavegacao indicadoresOutrasSecoesDeTrabalho = new ();
+        private IndicadoresNavegacao indicadoresOutrasSessoesDeTrabalho = new ();
 
         /// <summary>
         /// This is the age in seconds an alarm must exceed before it is registered (speed) or
@@ -132,7 +132,7 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
         public ControlBandeira ControlBandeira { get; }
 
         /// <summary>
-        /// This is never assigned in the shown code. Every use is guarded by a null check.
+        /// Never assigned in this class; every use is guarded by a null check.
         /// </summary>
         public ControlCheckpoint? ControlCheckpoint { get; }
 
@@ -146,7 +146,7 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
         } = new ();
 
         /// <summary>
-        /// Gets ou sets Controlador Imisitializado.
+        /// Gets whether the controller has been initialised.
         /// </summary>
         public bool ControladorInitialized
         {
@@ -390,7 +390,7 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
             // The base runs first, and the other sessions' indicators are totalled before
             // ControladorInitialized is raised.
             await base.ControladorInicializado(cancellationToken).WithSync();
-            await this.CriarIndicadoresOutrasSecoesDeTrabalho().WithSync();
+            await this.CriarIndicadoresOutrasSessoesDeTrabalho().WithSync();
             this.ControladorInitialized = true;
 
             if (this.ControlLinhas != null)
@@ -533,8 +533,8 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
 
             // Alarms are checked only when a heading is available. Otherwise the position is still
             // recorded below.
-            EnderecoResposta? ar = this.StatusControlador.SensorPosicao.ObterRumo();
-            if (ar != null)
+            EnderecoResposta? rumo = this.StatusControlador.SensorPosicao.ObterRumo();
+            if (rumo != null)
             {
                 // Atualizar os alarmes e indicadores da tela.
                 await this.ChecandoAlarmes()
@@ -632,9 +632,9 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
                     {
                         // The field is cleared before the await. This keeps the field from pointing at
                         // an alarm that is being removed while the removal is in flight.
-                        ApontamentoAlarmeResumido temp = this.apontamentoBandeira;
+                        ApontamentoAlarmeResumido alarme = this.apontamentoBandeira;
                         this.apontamentoBandeira = null;
-                        await this.DescadastarAlarmeResumido(temp).NoSync();
+                        await this.DescadastarAlarmeResumido(alarme).NoSync();
                     }
                 }
 
@@ -654,9 +654,9 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
                 {
                     // The field is set to null first, so a valid signal on a later call finds nothing
                     // left to remove.
-                    ApontamentoAlarmeResumido temp = this.apontamentoAlarmePerdaSinal;
+                    ApontamentoAlarmeResumido alarme = this.apontamentoAlarmePerdaSinal;
                     this.apontamentoAlarmePerdaSinal = null;
-                    await this.DescadastarAlarmeResumido(temp).NoSync();
+                    await this.DescadastarAlarmeResumido(alarme).NoSync();
                 }
 
                 // Troca de solução do GPS.
@@ -675,9 +675,9 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
                 // Quando existir um apontamento deste tipo e o sinal for válido, descadastrar
                 else if (this.apontamentoMudaSolucaoGps != null)
                 {
-                    ApontamentoAlarmeResumido temp = this.apontamentoMudaSolucaoGps;
+                    ApontamentoAlarmeResumido alarme = this.apontamentoMudaSolucaoGps;
                     this.apontamentoMudaSolucaoGps = null;
-                    await this.DescadastarAlarmeResumido(temp).NoSync();
+                    await this.DescadastarAlarmeResumido(alarme).NoSync();
                 }
 
                 // Controlador acima da velocidade maxima.
@@ -703,9 +703,9 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
                     this.apontamentoVelocidadeMaximaTemp = null;
                     if (this.apontamentoVelocidadeMaxima != null)
                     {
-                        ApontamentoAlarmeResumido temp = this.apontamentoVelocidadeMaxima;
+                        ApontamentoAlarmeResumido alarme = this.apontamentoVelocidadeMaxima;
                         this.apontamentoVelocidadeMaxima = null;
-                        await this.DescadastarAlarmeResumido(temp).NoSync();
+                        await this.DescadastarAlarmeResumido(alarme).NoSync();
                     }
                 }
 
@@ -734,9 +734,9 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
                     this.apontamentoVelocidadeMinimaTemp = null;
                     if (this.apontamentoVelocidadeMinima != null)
                     {
-                        ApontamentoAlarmeResumido temp = this.apontamentoVelocidadeMinima;
+                        ApontamentoAlarmeResumido alarme = this.apontamentoVelocidadeMinima;
                         this.apontamentoVelocidadeMinima = null;
-                        await this.DescadastarAlarmeResumido(temp).NoSync();
+                        await this.DescadastarAlarmeResumido(alarme).NoSync();
                     }
                 }
             }
@@ -802,17 +802,17 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
             {
                 // Checkpoints share the flag identity, so they are included in this filter as
                 // well.
-                ApontamentoAlarmeResumido[] lastBandeiraAlarme = alarmes.Itens
+                ApontamentoAlarmeResumido[] alarmesBandeira = alarmes.Itens
                     .Where(x => x.Identidade.IdentidadeAlarme == FabricaIdentidadeAlarmeNavegacao.Bandeira)
                     .ToArray();
 
-                if (lastBandeiraAlarme.Length != 0)
+                if (alarmesBandeira.Length != 0)
                 {
                     // The most recent one by DataHora is restored, and it is then hidden.
-                    ApontamentoAlarmeResumido lastAlarme = lastBandeiraAlarme.OrderBy(x => x.Identidade.DataHora).Last();
+                    ApontamentoAlarmeResumido ultimaBandeira = alarmesBandeira.OrderBy(x => x.Identidade.DataHora).Last();
                     if (this.ControlBandeira != null)
                     {
-                        await this.ControlBandeira.MarcarBandeira(lastAlarme.Geometria).WithSync();
+                        await this.ControlBandeira.MarcarBandeira(ultimaBandeira.Geometria).WithSync();
                         await this.ControlBandeira.ShowHideBandeira(false).WithSync();
                     }
                 }
@@ -996,8 +996,7 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
                 this.ControlLinhas!.SelectedLineType = GeoMetricShape.OpenPolyline;
                 await this.ControlLinhas!.CriarLinhasAB(novaLinha, novaLinha).NoSync();
 
-                var novaLinhaGeoUtm = novaLinha;
-                var linha = novaLinhaGeoUtm.ToMetre();
+                var linha = novaLinha.ToMetre();
 
                 if (this.ControlLinhas != null && this.ControlRealinhar != null && this.ControlLinhas.LinhaAbCriada)
                 {
@@ -1148,18 +1147,18 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
         /// Procura os indicadores de outros veículos juntos da mesma TrabalhoPorAplicacao, indo em todas as sessões.
         /// </summary>
         /// <returns>Task.</returns>
-        private async Task CriarIndicadoresOutrasSecoesDeTrabalho()
+        private async Task CriarIndicadoresOutrasSessoesDeTrabalho()
         {
             var obterTodasSessoesDeTrabalhoPorTrabalhoPorAplicacao = new ObterTodasSessoesDeTrabalhoPorTrabalhoPorAplicacao(
         this.DispositivoControlando!.Identidade.IdentidadeDispositivo, this.TrabalhoPorAplicacao!.Identidade, 0, 100);
 
-            var consulta2 = await this.Bus
+            var resultadoSessoes = await this.Bus
                 .Send(obterTodasSessoesDeTrabalhoPorTrabalhoPorAplicacao)
                 .WithSync();
 
             // On failure the error popup is raised and the other-session totals keep their
             // previous values.
-            if (!consulta2.TryGetValue(out PaginaResultado<SessaoDeTrabalho>? sessaoTrabalho, out AvisosSessaoDeTrabalho? aviso))
+            if (!resultadoSessoes.TryGetValue(out PaginaResultado<SessaoDeTrabalho>? paginaSessoes, out AvisosSessaoDeTrabalho? aviso))
             {
                 this.ShowPopupErro?.Invoke(this, ("Erro", "Sessões de trabalho não encontradas " + aviso));
 
@@ -1168,7 +1167,7 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
 
             // Para cada vez que é aberto é preciso zerar, para não somar em cima
             // com exatidão do último fechamento.
-            this.indicadoresOutrasSecoesDeTrabalho = new IndicadoresNavegacao()
+            this.indicadoresOutrasSessoesDeTrabalho = new IndicadoresNavegacao()
             {
                 PorcentagemQualidade = 0f,
                 TempoTrabalhado = 0f,
@@ -1186,8 +1185,8 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
                 AreaEfetiva = 0f,
                 RendimentoEfetivo = 0f,
             };
-            SessaoDeTrabalho[] sessaoesDeTrabalho = sessaoTrabalho.Itens.ToArray();
-            foreach (var sessaoDeTrabalho in sessaoesDeTrabalho)
+            SessaoDeTrabalho[] sessoesDeTrabalho = paginaSessoes.Itens.ToArray();
+            foreach (var sessaoDeTrabalho in sessoesDeTrabalho)
             {
                 // Somente as Sessões que não são o foco ou da esteira atual.
                 if (sessaoDeTrabalho.Identidade == this.SessaoDeTrabalho!.Identidade)
@@ -1207,38 +1206,38 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
                 // summed.
                 if (indicadores.AreaEstimada is not null)
                 {
-                    this.indicadoresOutrasSecoesDeTrabalho.AreaEstimada = indicadores.AreaEstimada.Value;
+                    this.indicadoresOutrasSessoesDeTrabalho.AreaEstimada = indicadores.AreaEstimada.Value;
                 }
 
                 if (indicadores.PerimetroContorno is not null)
                 {
-                    this.indicadoresOutrasSecoesDeTrabalho.PerimetroContorno = indicadores.PerimetroContorno.Value;
+                    this.indicadoresOutrasSessoesDeTrabalho.PerimetroContorno = indicadores.PerimetroContorno.Value;
                 }
 
                 if (indicadores.AreaSemAplicar is not null)
                 {
-                    this.indicadoresOutrasSecoesDeTrabalho.AreaSemAplicar = indicadores.AreaSemAplicar.Value;
+                    this.indicadoresOutrasSessoesDeTrabalho.AreaSemAplicar = indicadores.AreaSemAplicar.Value;
                 }
 
-                this.indicadoresOutrasSecoesDeTrabalho.DistanciaPercorrida += indicadores.DistanciaPercorrida ?? 0f;
-                this.indicadoresOutrasSecoesDeTrabalho.TempoTrabalhado += indicadores.TempoTrabalhado ?? 0f;
-                this.indicadoresOutrasSecoesDeTrabalho.TempoParado += indicadores.TempoParado ?? 0f;
-                this.indicadoresOutrasSecoesDeTrabalho.TempoTranslado += indicadores.TempoTranslado ?? 0f;
-                this.indicadoresOutrasSecoesDeTrabalho.TempoPertoDaLinha += indicadores.TempoPertoDaLinha ?? 0f;
+                this.indicadoresOutrasSessoesDeTrabalho.DistanciaPercorrida += indicadores.DistanciaPercorrida ?? 0f;
+                this.indicadoresOutrasSessoesDeTrabalho.TempoTrabalhado += indicadores.TempoTrabalhado ?? 0f;
+                this.indicadoresOutrasSessoesDeTrabalho.TempoParado += indicadores.TempoParado ?? 0f;
+                this.indicadoresOutrasSessoesDeTrabalho.TempoTranslado += indicadores.TempoTranslado ?? 0f;
+                this.indicadoresOutrasSessoesDeTrabalho.TempoPertoDaLinha += indicadores.TempoPertoDaLinha ?? 0f;
 
-                this.indicadoresOutrasSecoesDeTrabalho.AreaTrabalhada += indicadores.AreaTrabalhada ?? 0f;
-                this.indicadoresOutrasSecoesDeTrabalho.AreaEfetiva += indicadores.AreaEfetiva ?? 0f;
+                this.indicadoresOutrasSessoesDeTrabalho.AreaTrabalhada += indicadores.AreaTrabalhada ?? 0f;
+                this.indicadoresOutrasSessoesDeTrabalho.AreaEfetiva += indicadores.AreaEfetiva ?? 0f;
             }
 
             // Por causa de restaurar o trabalho, ao iniciar um novo é preciso ler as informações
             // que estão no trabalho antes de apagar, depois que não sobescrever com fim do trabalho
             // anterior com primeiro do atual principalmente na Area Estimada.
             if (this.Indicadores.AreaEstimada is null or 0f)
-                this.Indicadores.AreaEstimada = this.indicadoresOutrasSecoesDeTrabalho.AreaEstimada;
+                this.Indicadores.AreaEstimada = this.indicadoresOutrasSessoesDeTrabalho.AreaEstimada;
             if (this.Indicadores.PerimetroContorno is null or 0f)
-                this.Indicadores.PerimetroContorno = this.indicadoresOutrasSecoesDeTrabalho.PerimetroContorno;
+                this.Indicadores.PerimetroContorno = this.indicadoresOutrasSessoesDeTrabalho.PerimetroContorno;
             if (this.Indicadores.AreaSemAplicar is null or 0f)
-                this.Indicadores.AreaSemAplicar = this.indicadoresOutrasSecoesDeTrabalho.AreaSemAplicar;
+                this.Indicadores.AreaSemAplicar = this.indicadoresOutrasSessoesDeTrabalho.AreaSemAplicar;
 
             // A fresh object replaces the screen indicators, and all values are then filled from
             // the current and other-session totals, after the restored values above.
@@ -1265,57 +1264,56 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
 
         private void CalcularIndicadoresTela()
         {
-            var p = new List<ValorIndicador>(9);
+            var valores = new List<ValorIndicador>(9);
             // SetCount creates 9 default slots in the list. Every index from 0 to 8 is assigned
             // below before the list is used.
-            CollectionsMarshal.SetCount(p, 9);
-            var sp = CollectionsMarshal.AsSpan(p);
+            CollectionsMarshal.SetCount(valores, 9);
+            var valoresSpan = CollectionsMarshal.AsSpan(valores);
 
             // The first three are taken from the current values only. Index 3 onward adds the
             // other sessions' totals.
-            sp[0] = new ValorIndicador(FabricaIdentidadeIndicadorNavegacao.AreaEstimada, this.Indicadores.AreaEstimada.GetValueOrDefault());
+            valoresSpan[0] = new ValorIndicador(FabricaIdentidadeIndicadorNavegacao.AreaEstimada, this.Indicadores.AreaEstimada.GetValueOrDefault());
 
-            sp[1] = new ValorIndicador(
+            valoresSpan[1] = new ValorIndicador(
                 FabricaIdentidadeIndicadorNavegacao.PerimetroContorno,
                 this.Indicadores.PerimetroContorno.GetValueOrDefault());
 
-            sp[2] = new ValorIndicador(
+            valoresSpan[2] = new ValorIndicador(
                 FabricaIdentidadeIndicadorNavegacao.AreaSemAplicar,
                 this.Indicadores.AreaSemAplicar.GetValueOrDefault());
 
             // Outros veículos e máquinas dos mesmos trabalhos.
-            sp[3] = new ValorIndicador(
+            valoresSpan[3] = new ValorIndicador(
                 FabricaIdentidadeIndicadorNavegacao.DistanciaPercorrida,
-                this.Indicadores.DistanciaPercorrida.GetValueOrDefault() + this.indicadoresOutrasSecoesDeTrabalho.DistanciaPercorrida.GetValueOrDefault());
+                this.Indicadores.DistanciaPercorrida.GetValueOrDefault() + this.indicadoresOutrasSessoesDeTrabalho.DistanciaPercorrida.GetValueOrDefault());
 
-            sp[4] = new ValorIndicador(
+            valoresSpan[4] = new ValorIndicador(
                 FabricaIdentidadeIndicadorNavegacao.TempoTrabalhado,
-                this.Indicadores.TempoTrabalhado.GetValueOrDefault() + this.indicadoresOutrasSecoesDeTrabalho.TempoTrabalhado.GetValueOrDefault());
+                this.Indicadores.TempoTrabalhado.GetValueOrDefault() + this.indicadoresOutrasSessoesDeTrabalho.TempoTrabalhado.GetValueOrDefault());
 
-            sp[5] = new ValorIndicador(
+            valoresSpan[5] = new ValorIndicador(
                 FabricaIdentidadeIndicadorNavegacao.TempoParado,
-                this.Indicadores.TempoParado.GetValueOrDefault() + this.indicadoresOutrasSecoesDeTrabalho.TempoParado.GetValueOrDefault());
+                this.Indicadores.TempoParado.GetValueOrDefault() + this.indicadoresOutrasSessoesDeTrabalho.TempoParado.GetValueOrDefault());
 
-            sp[6] = new ValorIndicador(
+            valoresSpan[6] = new ValorIndicador(
                 FabricaIdentidadeIndicadorNavegacao.TempoTranslado,
-                this.Indicadores.TempoTranslado.GetValueOrDefault() + this.indicadoresOutrasSecoesDeTrabalho.TempoTranslado.GetValueOrDefault());
+                this.Indicadores.TempoTranslado.GetValueOrDefault() + this.indicadoresOutrasSessoesDeTrabalho.TempoTranslado.GetValueOrDefault());
 
-            sp[7] = new ValorIndicador(
+            valoresSpan[7] = new ValorIndicador(
                 FabricaIdentidadeIndicadorNavegacao.AreaTrabalhada,
-                this.Indicadores.AreaTrabalhada.GetValueOrDefault() + this.indicadoresOutrasSecoesDeTrabalho.AreaTrabalhada.GetValueOrDefault());
+                this.Indicadores.AreaTrabalhada.GetValueOrDefault() + this.indicadoresOutrasSessoesDeTrabalho.AreaTrabalhada.GetValueOrDefault());
 
-            sp[8] = new ValorIndicador(
+            valoresSpan[8] = new ValorIndicador(
                 FabricaIdentidadeIndicadorNavegacao.AreaEfetiva,
-                this.Indicadores.AreaEfetiva.GetValueOrDefault() + this.indicadoresOutrasSecoesDeTrabalho.AreaEfetiva.GetValueOrDefault());
+                this.Indicadores.AreaEfetiva.GetValueOrDefault() + this.indicadoresOutrasSessoesDeTrabalho.AreaEfetiva.GetValueOrDefault());
 
-            IEnumerable<ValorIndicador> valorIndicadores = p;
-            this.IndicadoresParaTela.SubstituirValores(valorIndicadores, true);
+            this.IndicadoresParaTela.SubstituirValores(valores, true);
         }
 
         private async Task ObterVelocidadeMinimaGps(CancellationToken cancellationToken)
         {
             IdentidadeDispositivo solicitante = this.DispositivoControlando.Identidade.IdentidadeDispositivo;
-            Result<SensorPosicao, AvisosSensorPosicao> consulta1 = await this.Bus
+            Result<SensorPosicao, AvisosSensorPosicao> resultadoSensorPosicao = await this.Bus
                 .Send(
                     new ObterSensorPosicao(
                         solicitante,
@@ -1328,9 +1326,9 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
             // The plain position sensor is tried first and the precise sensor second. If both
             // fail, the speed stays at its current value (1 km/h at start) and the controls are
             // not updated.
-            if (!consulta1.TryGetValue(out SensorPosicao? sensorPosicao, out AvisosSensorPosicao? aviso))
+            if (!resultadoSensorPosicao.TryGetValue(out SensorPosicao? sensorPosicao, out AvisosSensorPosicao? aviso))
             {
-                Result<SensorPosicaoPreciso, AvisosSensorPosicaoPreciso> consulta2 = await this.Bus
+                Result<SensorPosicaoPreciso, AvisosSensorPosicaoPreciso> resultadoSensorPosicaoPreciso = await this.Bus
                     .Send(
                         new ObterSensorPosicaoPreciso(
                             solicitante,
@@ -1340,7 +1338,7 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
                         cancellationToken)
                     .NoSync();
 
-                if (!consulta2.TryGetValue(out SensorPosicaoPreciso? sensorPosicaoPreciso, out AvisosSensorPosicaoPreciso? aviso2))
+                if (!resultadoSensorPosicaoPreciso.TryGetValue(out SensorPosicaoPreciso? sensorPosicaoPreciso, out AvisosSensorPosicaoPreciso? aviso2))
                 {
                     return;
                 }

@@ -72,7 +72,7 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
     /// </summary>
     private const double MeterInArcDegrees = 8.98e-06;
 
-    private IndicadoresNavegacao indicadoresOutrasSecoesDeTrabalho = new();
+    private IndicadoresNavegacao indicadoresOutrasSessoesDeTrabalho = new();
     private Position2D posicaoAnterior = Position2D.Zero;
     private Position2D posicaoAnteriorStatusOn = Position2D.Zero;
 
@@ -491,7 +491,7 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
     {
         await base.ControladorInicializado(cancellationToken).WithSync();
 
-        await CriarIndicadoresOutrasSecoesDeTrabalho().WithSync();
+        await CriarIndicadoresOutrasSessoesDeTrabalho().WithSync();
 
         ControladorInitialized = true;
 
@@ -520,7 +520,7 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
         await ObterVelocidadeMinimaGps(cancellationToken).WithSync();
         // The signal-loss stopwatch starts here, and every fix restarts it in TrocouPosicao, so loss
         // is measured from the last fix.
-        tempoPerdidaSinhal.Start();
+        tempoPerdaSinal.Start();
 
         perspectiveView = true;
 
@@ -554,7 +554,7 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
         tempoTransladoStopwatch.Reset();
         tempoTrabalhadoStopwatch.Reset();
         tempoImprodutivoStopwatch.Reset();
-        tempoPerdidaSinhal.Reset();
+        tempoPerdaSinal.Reset();
         alarmeVelocidadeMaximaStopwatch.Reset();
         alarmeVelocidadeMinimaStopwatch.Reset();
         alarmeSinalPerdidaStopwatch.Reset();
@@ -573,7 +573,7 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
 
     protected override async Task TrocouPosicao(CancellationToken cancellationToken)
     {
-        tempoPerdidaSinhal.Restart();
+        tempoPerdaSinal.Restart();
 
         // Each control gets the zone and the fix. The distance to the selected line feeds every
         // section's line-distance sensor before the base update reads them.
@@ -680,7 +680,7 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
     private readonly Stopwatch tempoImprodutivoStopwatch = new();
     private readonly Stopwatch tempoTrabalhadoStopwatch = new();
     private readonly Stopwatch tempoTransladoStopwatch = new();
-    private readonly Stopwatch tempoPerdidaSinhal = new();
+    private readonly Stopwatch tempoPerdaSinal = new();
 
     private readonly Stopwatch alarmeSinalPerdidaStopwatch = new();
     private readonly Stopwatch alarmeVelocidadeMaximaStopwatch = new();
@@ -726,16 +726,16 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
 
         if (resultadoAlarmes.TryGetValue(out PaginaResultado<ApontamentoAlarmeResumido>? alarmes, out AvisosApontamentoAlarmeResumido avisoAlarmes))
         {
-            ApontamentoAlarmeResumido[] lastBandeiraAlarme = alarmes.Itens.Where(EhAlarmeBandeira).ToArray();
+            ApontamentoAlarmeResumido[] alarmesBandeira = alarmes.Itens.Where(EhAlarmeBandeira).ToArray();
 
-            if (lastBandeiraAlarme.Length != 0)
+            if (alarmesBandeira.Length != 0)
             {
                 // Only the latest flag, by timestamp, is redrawn, and it is redrawn hidden.
-                ApontamentoAlarmeResumido lastAlarme = lastBandeiraAlarme.OrderBy(x => x.Identidade.DataHora).Last();
+                ApontamentoAlarmeResumido ultimaBandeira = alarmesBandeira.OrderBy(x => x.Identidade.DataHora).Last();
 
                 if (ControlBandeira != null)
                 {
-                    await ControlBandeira.MarcarBandeira(lastAlarme.Geometria).WithSync();
+                    await ControlBandeira.MarcarBandeira(ultimaBandeira.Geometria).WithSync();
 
                     await ControlBandeira.ShowHideBandeira(false).WithSync();
                 }
@@ -842,22 +842,22 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
         return Task.CompletedTask;
     }
 
-    private async Task CriarIndicadoresOutrasSecoesDeTrabalho()
+    private async Task CriarIndicadoresOutrasSessoesDeTrabalho()
     {
         ObterTodasSessoesDeTrabalhoPorTrabalhoPorAplicacao obterTodasSessoesDeTrabalhoPorTrabalhoPorAplicacao
             = new(DispositivoControlando.Identidade.IdentidadeDispositivo, TrabalhoPorAplicacao.Identidade, 0, 100, false);
 
-        Result<PaginaResultado<SessaoDeTrabalho>, AvisosSessaoDeTrabalho> consulta2
+        Result<PaginaResultado<SessaoDeTrabalho>, AvisosSessaoDeTrabalho> resultadoSessoes
             = await Bus.Send(obterTodasSessoesDeTrabalhoPorTrabalhoPorAplicacao).WithSync();
 
-        if (!consulta2.TryGetValue(out PaginaResultado<SessaoDeTrabalho>? sessaoTrabalho, out AvisosSessaoDeTrabalho aviso2))
+        if (!resultadoSessoes.TryGetValue(out PaginaResultado<SessaoDeTrabalho>? paginaSessoes, out AvisosSessaoDeTrabalho aviso))
         {
-            ShowPopupErro?.Invoke(this, ("Erro", "Sessões de trabalho não encontradas " + aviso2));
+            ShowPopupErro?.Invoke(this, ("Erro", "Sessões de trabalho não encontradas " + aviso));
 
             return;
         }
 
-        indicadoresOutrasSecoesDeTrabalho = new IndicadoresNavegacao
+        indicadoresOutrasSessoesDeTrabalho = new IndicadoresNavegacao
         {
             AreaContorno = 0,
             PerimetroContorno = 0,
@@ -876,9 +876,9 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
             RendimentoEfetivo = 0
         };
 
-        SessaoDeTrabalho[] sessaoesDeTrabalho = sessaoTrabalho.Itens.ToArray();
+        SessaoDeTrabalho[] sessoesDeTrabalho = paginaSessoes.Itens.ToArray();
 
-        foreach (SessaoDeTrabalho sessaoDeTrabalho in sessaoesDeTrabalho)
+        foreach (SessaoDeTrabalho sessaoDeTrabalho in sessoesDeTrabalho)
         {
             if (sessaoDeTrabalho.Identidade == SessaoDeTrabalho.Identidade)
             {
@@ -893,45 +893,45 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
             // takes the value from the last session that has it, not a sum.
             if (indicadores.AreaContorno.HasValue)
             {
-                indicadoresOutrasSecoesDeTrabalho.AreaContorno = indicadores.AreaContorno.Value;
+                indicadoresOutrasSessoesDeTrabalho.AreaContorno = indicadores.AreaContorno.Value;
             }
 
             if (indicadores.PerimetroContorno.HasValue)
             {
-                indicadoresOutrasSecoesDeTrabalho.PerimetroContorno = indicadores.PerimetroContorno.Value;
+                indicadoresOutrasSessoesDeTrabalho.PerimetroContorno = indicadores.PerimetroContorno.Value;
             }
 
             if (indicadores.AreaSemAplicar.HasValue)
             {
-                indicadoresOutrasSecoesDeTrabalho.AreaSemAplicar = indicadores.AreaSemAplicar.Value;
+                indicadoresOutrasSessoesDeTrabalho.AreaSemAplicar = indicadores.AreaSemAplicar.Value;
             }
 
             // Distance, times and areas add up across the sessions. A missing value counts as
             // zero.
-            indicadoresOutrasSecoesDeTrabalho.DistanciaPercorrida += indicadores.DistanciaPercorrida.GetValueOrDefault();
-            indicadoresOutrasSecoesDeTrabalho.TempoTrabalhado += indicadores.TempoTrabalhado.GetValueOrDefault();
-            indicadoresOutrasSecoesDeTrabalho.TempoProdutivo += indicadores.TempoProdutivo.GetValueOrDefault();
-            indicadoresOutrasSecoesDeTrabalho.TempoTranslado += indicadores.TempoTranslado.GetValueOrDefault();
-            indicadoresOutrasSecoesDeTrabalho.TempoImprodutivo += indicadores.TempoImprodutivo.GetValueOrDefault();
-            indicadoresOutrasSecoesDeTrabalho.AreaTrabalhada += indicadores.AreaTrabalhada.GetValueOrDefault();
-            indicadoresOutrasSecoesDeTrabalho.AreaEfetiva += indicadores.AreaEfetiva.GetValueOrDefault();
+            indicadoresOutrasSessoesDeTrabalho.DistanciaPercorrida += indicadores.DistanciaPercorrida.GetValueOrDefault();
+            indicadoresOutrasSessoesDeTrabalho.TempoTrabalhado += indicadores.TempoTrabalhado.GetValueOrDefault();
+            indicadoresOutrasSessoesDeTrabalho.TempoProdutivo += indicadores.TempoProdutivo.GetValueOrDefault();
+            indicadoresOutrasSessoesDeTrabalho.TempoTranslado += indicadores.TempoTranslado.GetValueOrDefault();
+            indicadoresOutrasSessoesDeTrabalho.TempoImprodutivo += indicadores.TempoImprodutivo.GetValueOrDefault();
+            indicadoresOutrasSessoesDeTrabalho.AreaTrabalhada += indicadores.AreaTrabalhada.GetValueOrDefault();
+            indicadoresOutrasSessoesDeTrabalho.AreaEfetiva += indicadores.AreaEfetiva.GetValueOrDefault();
         }
 
         // The current session inherits contour figures from earlier sessions only while its own
         // are still zero.
         if (Indicadores.AreaContorno.GetValueOrDefault() == 0)
         {
-            Indicadores.AreaContorno = indicadoresOutrasSecoesDeTrabalho.AreaContorno;
+            Indicadores.AreaContorno = indicadoresOutrasSessoesDeTrabalho.AreaContorno;
         }
 
         if (Indicadores.PerimetroContorno.GetValueOrDefault() == 0)
         {
-            Indicadores.PerimetroContorno = indicadoresOutrasSecoesDeTrabalho.PerimetroContorno;
+            Indicadores.PerimetroContorno = indicadoresOutrasSessoesDeTrabalho.PerimetroContorno;
         }
 
         if (Indicadores.AreaSemAplicar.GetValueOrDefault() == 0)
         {
-            Indicadores.AreaSemAplicar = indicadoresOutrasSecoesDeTrabalho.AreaSemAplicar;
+            Indicadores.AreaSemAplicar = indicadoresOutrasSessoesDeTrabalho.AreaSemAplicar;
         }
 
         IndicadoresParaTela = new IndicadoresNavegacao();
@@ -1035,13 +1035,13 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
             new(FabricaIdentidadeIndicadorNavegacao.AreaContorno, Indicadores.AreaContorno.GetValueOrDefault()),
             new(FabricaIdentidadeIndicadorNavegacao.PerimetroContorno, Indicadores.PerimetroContorno.GetValueOrDefault()),
             new(FabricaIdentidadeIndicadorNavegacao.AreaSemAplicar, Indicadores.AreaSemAplicar.GetValueOrDefault()),
-            new(FabricaIdentidadeIndicadorNavegacao.DistanciaPercorrida, Indicadores.DistanciaPercorrida.GetValueOrDefault() + indicadoresOutrasSecoesDeTrabalho.DistanciaPercorrida.GetValueOrDefault()),
-            new(FabricaIdentidadeIndicadorNavegacao.TempoTrabalhado, Indicadores.TempoTrabalhado.GetValueOrDefault() + indicadoresOutrasSecoesDeTrabalho.TempoTrabalhado.GetValueOrDefault()),
-            new(FabricaIdentidadeIndicadorNavegacao.TempoProdutivo, Indicadores.TempoProdutivo.GetValueOrDefault() + indicadoresOutrasSecoesDeTrabalho.TempoProdutivo.GetValueOrDefault()),
-            new(FabricaIdentidadeIndicadorNavegacao.TempoTranslado, Indicadores.TempoTranslado.GetValueOrDefault() + indicadoresOutrasSecoesDeTrabalho.TempoTranslado.GetValueOrDefault()),
-            new(FabricaIdentidadeIndicadorNavegacao.TempoImprodutivo, Indicadores.TempoImprodutivo.GetValueOrDefault() + indicadoresOutrasSecoesDeTrabalho.TempoImprodutivo.GetValueOrDefault()),
-            new(FabricaIdentidadeIndicadorNavegacao.AreaTrabalhada, Indicadores.AreaTrabalhada.GetValueOrDefault() + indicadoresOutrasSecoesDeTrabalho.AreaTrabalhada.GetValueOrDefault()),
-            new(FabricaIdentidadeIndicadorNavegacao.AreaEfetiva, Indicadores.AreaEfetiva.GetValueOrDefault() + indicadoresOutrasSecoesDeTrabalho.AreaEfetiva.GetValueOrDefault())
+            new(FabricaIdentidadeIndicadorNavegacao.DistanciaPercorrida, Indicadores.DistanciaPercorrida.GetValueOrDefault() + indicadoresOutrasSessoesDeTrabalho.DistanciaPercorrida.GetValueOrDefault()),
+            new(FabricaIdentidadeIndicadorNavegacao.TempoTrabalhado, Indicadores.TempoTrabalhado.GetValueOrDefault() + indicadoresOutrasSessoesDeTrabalho.TempoTrabalhado.GetValueOrDefault()),
+            new(FabricaIdentidadeIndicadorNavegacao.TempoProdutivo, Indicadores.TempoProdutivo.GetValueOrDefault() + indicadoresOutrasSessoesDeTrabalho.TempoProdutivo.GetValueOrDefault()),
+            new(FabricaIdentidadeIndicadorNavegacao.TempoTranslado, Indicadores.TempoTranslado.GetValueOrDefault() + indicadoresOutrasSessoesDeTrabalho.TempoTranslado.GetValueOrDefault()),
+            new(FabricaIdentidadeIndicadorNavegacao.TempoImprodutivo, Indicadores.TempoImprodutivo.GetValueOrDefault() + indicadoresOutrasSessoesDeTrabalho.TempoImprodutivo.GetValueOrDefault()),
+            new(FabricaIdentidadeIndicadorNavegacao.AreaTrabalhada, Indicadores.AreaTrabalhada.GetValueOrDefault() + indicadoresOutrasSessoesDeTrabalho.AreaTrabalhada.GetValueOrDefault()),
+            new(FabricaIdentidadeIndicadorNavegacao.AreaEfetiva, Indicadores.AreaEfetiva.GetValueOrDefault() + indicadoresOutrasSessoesDeTrabalho.AreaEfetiva.GetValueOrDefault())
         ];
 
         IndicadoresParaTela.SubstituirValores(valores, true);
@@ -1108,10 +1108,10 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
     private async Task ObterVelocidadeMinimaGps(CancellationToken cancellationToken)
     {
         // Guarda a identidade do solicitante
-        Solribex.Dominio.Mensagens.ModuloCapacidade.Dados.IdentidadeDispositivo solicitante = DispositivoControlando.Identidade.IdentidadeDispositivo;
+        IdentidadeDispositivo solicitante = DispositivoControlando.Identidade.IdentidadeDispositivo;
 
         // Obtém o objeto 'SensorPosicao' da componente posição do GPS pelo dispositivo controlando
-        Result<SensorPosicao, AvisosSensorPosicao> consulta1
+        Result<SensorPosicao, AvisosSensorPosicao> resultadoSensorPosicao
             = await Bus.Send(new ObterSensorPosicao(solicitante,
                                                     DispositivoControlando.ComponenteTeoricoSensorPosicao.IdentidadeComponente,
                                                     true,
@@ -1120,16 +1120,16 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
         // The plain position sensor is tried first, then the precise one. If both fail, the
         // minimum speed keeps its earlier value and the line and border controls are left
         // untouched.
-        if (!consulta1.TryGetValue(out SensorPosicao? sensorPosicao, out AvisosSensorPosicao consulta1Aviso))
+        if (!resultadoSensorPosicao.TryGetValue(out SensorPosicao? sensorPosicao, out AvisosSensorPosicao avisosSensorPosicao))
         {
             // Obtém o objeto 'SensorPosicaoPreciso' da componente posição do GPS pelo dispositivo controlando
-            Result<SensorPosicaoPreciso, AvisosSensorPosicaoPreciso> consulta2
+            Result<SensorPosicaoPreciso, AvisosSensorPosicaoPreciso> resultadoSensorPosicaoPreciso
                 = await Bus.Send(new ObterSensorPosicaoPreciso(solicitante,
                                                                DispositivoControlando.ComponenteTeoricoSensorPosicao.IdentidadeComponente,
                                                                true,
                                                                true), cancellationToken).NoSync();
 
-            if (!consulta2.TryGetValue(out SensorPosicaoPreciso? sensorPosicaoPreciso, out AvisosSensorPosicaoPreciso consulta2Aviso))
+            if (!resultadoSensorPosicaoPreciso.TryGetValue(out SensorPosicaoPreciso? sensorPosicaoPreciso, out AvisosSensorPosicaoPreciso avisosSensorPosicaoPreciso))
             {
                 return;
             }
@@ -1174,7 +1174,7 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
         {
             // Signal loss opens an alarm once the loss stopwatch passes 4 s. The alarm stopwatch marks
             // it as open, so later ticks do not register it again.
-            if (tempoPerdidaSinhal.Elapsed.TotalSeconds > 4 && !alarmeSinalPerdidaStopwatch.IsRunning)
+            if (tempoPerdaSinal.Elapsed.TotalSeconds > 4 && !alarmeSinalPerdidaStopwatch.IsRunning)
             {
                 apontamentoAlarmePerdaSinal =
                     new ApontamentoAlarmeResumido(
@@ -1206,15 +1206,15 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
                     }
                 }
             }
-            else if (tempoPerdidaSinhal.Elapsed.TotalSeconds < 4 && alarmeSinalPerdidaStopwatch.IsRunning)
+            else if (tempoPerdaSinal.Elapsed.TotalSeconds < 4 && alarmeSinalPerdidaStopwatch.IsRunning)
             {
                 if (apontamentoAlarmePerdaSinal != null)
                 {
-                    Second dataHora =
+                    Second duracao =
                         CoarseSolribexEpochDateTime.FromDateTime(StatusControlador.SensorPosicao.DataHora.ToLocalDateTime())-
                         apontamentoAlarmePerdaSinal.Identidade.DataHora;
 
-                    apontamentoAlarmePerdaSinal.Duracao = dataHora;
+                    apontamentoAlarmePerdaSinal.Duracao = duracao;
                     await ServicoApontamentoAlarmeResumido.Alterar(Bus, Solicitante, apontamentoAlarmePerdaSinal).NoSync();
                     ShowPopupAlarmeResumido?.Invoke(apontamentoAlarmePerdaSinal);
 
@@ -1263,10 +1263,10 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
                 if (apontamentoVelocidadeMaxima != null)
                 {
 
-                    Second dataHora = CoarseSolribexEpochDateTime.FromDateTime(StatusControlador.SensorPosicao.DataHora.ToLocalDateTime())-
+                    Second duracao = CoarseSolribexEpochDateTime.FromDateTime(StatusControlador.SensorPosicao.DataHora.ToLocalDateTime())-
                                       apontamentoVelocidadeMaxima.Identidade.DataHora;
 
-                    apontamentoVelocidadeMaxima.Duracao = dataHora;
+                    apontamentoVelocidadeMaxima.Duracao = duracao;
 
                     await ServicoApontamentoAlarmeResumido.Alterar(Bus, Solicitante, apontamentoVelocidadeMaxima).NoSync();
                     ShowPopupAlarmeResumido?.Invoke(apontamentoVelocidadeMaxima);
@@ -1317,10 +1317,10 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
                 if (apontamentoVelocidadeMinima != null)
                 {
 
-                    Second dataHora = CoarseSolribexEpochDateTime.FromDateTime(StatusControlador.SensorPosicao.DataHora.ToLocalDateTime())-
+                    Second duracao = CoarseSolribexEpochDateTime.FromDateTime(StatusControlador.SensorPosicao.DataHora.ToLocalDateTime())-
                                       apontamentoVelocidadeMinima.Identidade.DataHora;
 
-                    apontamentoVelocidadeMinima.Duracao = dataHora;
+                    apontamentoVelocidadeMinima.Duracao = duracao;
 
                     await ServicoApontamentoAlarmeResumido.Alterar(Bus, Solicitante, apontamentoVelocidadeMinima).NoSync();
                     ShowPopupAlarmeResumido?.Invoke(apontamentoVelocidadeMinima);
@@ -1372,11 +1372,11 @@ public abstract partial class ModeloControladorVeiculoGenerico : ModeloControlad
                 {
                     if (apontamentoDistanciaAteLinhaMaxima != null)
                     {
-                        Second dataHora =
+                        Second duracao =
                             CoarseSolribexEpochDateTime.FromDateTime(StatusControlador.SensorPosicao.DataHora.ToLocalDateTime()) -
                             apontamentoDistanciaAteLinhaMaxima.Identidade.DataHora;
 
-                        apontamentoDistanciaAteLinhaMaxima.Duracao = dataHora;
+                        apontamentoDistanciaAteLinhaMaxima.Duracao = duracao;
                         await ServicoApontamentoAlarmeResumido.Alterar(Bus,Solicitante, apontamentoDistanciaAteLinhaMaxima).NoSync();
                         ShowPopupAlarmeResumido?.Invoke(apontamentoDistanciaAteLinhaMaxima);
 
