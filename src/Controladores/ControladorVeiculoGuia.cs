@@ -62,7 +62,6 @@ public class ControladorVeiculoGuia
             QuandoMudar();
         }
     }
-    // _Property_  Backing _Field_
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string _linhasImportadasInfo = StringsNavegacao.SelecioneArquivoShpComLinhas;
 
@@ -76,7 +75,6 @@ public class ControladorVeiculoGuia
             QuandoMudar();
         }
     }
-    // _Property_  Backing _Field_
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private bool _linhasImported;
 
@@ -90,7 +88,6 @@ public class ControladorVeiculoGuia
             QuandoMudar();
         }
     }
-    // _Property_  Backing _Field_
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string _bordaduraImportadaInfo = StringsNavegacao.SelecioneArquivoShpComLinhas;
 
@@ -104,7 +101,6 @@ public class ControladorVeiculoGuia
             QuandoMudar();
         }
     }
-    // _Property_  Backing _Field_
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private bool _bordaduraImported;
 
@@ -118,7 +114,6 @@ public class ControladorVeiculoGuia
             QuandoMudar();
         }
     }
-    // _Property_  Backing _Field_
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private bool _importingLines;
 
@@ -140,7 +135,6 @@ public class ControladorVeiculoGuia
             QuandoMudar();
         }
     }
-    // _Property_  Backing _Field_
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private ICommand _comandoCloseImportarPopup;
 
@@ -376,15 +370,15 @@ public class ControladorVeiculoGuia
                 return false;
             }
 
-            GeoPolyLine2D[]? v1 = null;
-            GeoPolyLine2D[]? v2 = null;
+            GeoPolyLine2D[]? linhasYX = null;
+            GeoPolyLine2D[]? linhasXY = null;
 
             try
             {
                 // Each reading is built inside its own try so that a coordinate invalid in one
                 // order (for example a value over 90 taken as a latitude) drops only that reading
                 // and leaves the other one available.
-                v1 = polylineShapes.SelectMany(x =>
+                linhasYX = polylineShapes.SelectMany(x =>
                         x.PolyLines.Select(y => new GeoPolyLine2D(y.Points.Select(point =>
                             new Position2D(new ArcDegree(point.Y), new ArcDegree(point.X))).ToArray())))
                     .ToArray();
@@ -395,7 +389,7 @@ public class ControladorVeiculoGuia
 
             try
             {
-                v2 = polylineShapes.SelectMany(x =>
+                linhasXY = polylineShapes.SelectMany(x =>
                         x.PolyLines.Select(y => new GeoPolyLine2D(y.Points.Select(point =>
                             new Position2D(new ArcDegree(point.X), new ArcDegree(point.Y))).ToArray())))
                     .ToArray();
@@ -405,7 +399,7 @@ public class ControladorVeiculoGuia
             }
 
             GeoPolyLine2D[]? linhasParaPerguntar;
-            if (v1 != null && v2 != null)
+            if (linhasYX != null && linhasXY != null)
             {
                 var posicaoVeiculo = StatusControlador.SensorPosicao.Posicao;
                 var primeiroPoint = polylineShapes.First()
@@ -421,15 +415,15 @@ public class ControladorVeiculoGuia
                 // Shapefiles give no reliable axis order, so the first point of the first line is
                 // read both as (Y, X) and as (X, Y) and the reading nearer the vehicle wins.
                 // Example: a point stored as (X=-47.5, Y=-15.8) becomes latitude -15.8, longitude
-                // -47.5 under Y/X. If the vehicle sits near there, Y/X is closer and v1 is used
-                // for every line. On a tie v2 is chosen.
-                linhasParaPerguntar = distYX < distXY ? v1 : v2;
+                // -47.5 under Y/X. If the vehicle sits near there, Y/X is closer and linhasYX is
+                // used for every line. On a tie linhasXY is chosen.
+                linhasParaPerguntar = distYX < distXY ? linhasYX : linhasXY;
             }
             else
             {
                 // If exactly one reading built, it is used without the distance test. If neither
                 // built, the null is reported as an import error just below.
-                linhasParaPerguntar = v1 ?? v2;
+                linhasParaPerguntar = linhasYX ?? linhasXY;
             }
 
             if (linhasParaPerguntar == null || linhasParaPerguntar.Length == 0)
@@ -442,8 +436,7 @@ public class ControladorVeiculoGuia
             //Distance check
             var positionMetreMachineCentre = UtmConversions.ToUtm(StatusControlador.SensorPosicao.Posicao, ZonaUtm).ToMetrePoint();
             var distanceToAbPoint = double.MaxValue;
-            var polylineMetre = linhasParaPerguntar;
-            foreach (var polyLine in polylineMetre)
+            foreach (var polyLine in linhasParaPerguntar)
             {
                 var abPointsMetre = UtmConversions.ToUtm(polyLine, ZonaUtm).ToMetrePolyLine();
                 foreach (var abPoint in abPointsMetre)
@@ -565,25 +558,25 @@ public class ControladorVeiculoGuia
     {
         if (shapeMapBordadura != null)
         {
-            var polylineShapes = shapeMapBordadura.Shapes.OfType<PolygonShape>()
+            var polygonShapes = shapeMapBordadura.Shapes.OfType<PolygonShape>()
                 .ToList();
             // The stored map already passed the single-polygon test at import, but it is tested
             // again here. If that one shape holds several rings, only the first ring is used,
             // through FirstOrDefault.
-            if (polylineShapes.Count != 1)
+            if (polygonShapes.Count != 1)
             {
                 ShowPopupErro?.Invoke(this, (StringsNavegacao.Erro, StringsNavegacao.ErroImportandoShp + " " + StringsNavegacao.Bordadura));
                 return false;
             }
 
-            GeoPolygon2D? v1 = null;
-            GeoPolygon2D? v2 = null;
+            GeoPolygon2D? bordaduraYX = null;
+            GeoPolygon2D? bordaduraXY = null;
 
             // A failed reading leaves its variable null. Only that reading is dropped, not the
             // whole import.
             try
             {
-                v1 = polylineShapes.SelectMany(p => p.Polygons.Select(x =>
+                bordaduraYX = polygonShapes.SelectMany(p => p.Polygons.Select(x =>
                         new GeoPolygon2D(x.PolyLine2D.Points.Select(
                             point => new Position2D(new ArcDegree(point.Y), new ArcDegree(point.X)))
                             .ToArray())))
@@ -595,7 +588,7 @@ public class ControladorVeiculoGuia
 
             try
             {
-                v2 = polylineShapes.SelectMany(p => p.Polygons.Select(x =>
+                bordaduraXY = polygonShapes.SelectMany(p => p.Polygons.Select(x =>
                         new GeoPolygon2D(x.PolyLine2D.Points.Select(
                             point => new Position2D(new ArcDegree(point.X), new ArcDegree(point.Y)))
                             .ToArray())))
@@ -606,10 +599,10 @@ public class ControladorVeiculoGuia
             }
 
             GeoPolygon2D? linhaBordaduraImportadaToPerguntar;
-            if (v1 != null && v2 != null)
+            if (bordaduraYX != null && bordaduraXY != null)
             {
                 var posicaoVeiculo = StatusControlador.SensorPosicao.Posicao;
-                var primeiroPoint = polylineShapes.First().Polygons.First().PolyLine2D.Points[0];
+                var primeiroPoint = polygonShapes.First().Polygons.First().PolyLine2D.Points[0];
                 var primeiroPointToYX =
                     new Position2D(new ArcDegree(primeiroPoint.Y), new ArcDegree(primeiroPoint.X));
                 var primeiroPointToXY =
@@ -617,11 +610,11 @@ public class ControladorVeiculoGuia
 
                 var distYX = posicaoVeiculo.Distance(primeiroPointToYX);
                 var distXY = posicaoVeiculo.Distance(primeiroPointToXY);
-                linhaBordaduraImportadaToPerguntar = distYX < distXY ? v1 : v2;
+                linhaBordaduraImportadaToPerguntar = distYX < distXY ? bordaduraYX : bordaduraXY;
             }
             else
             {
-                linhaBordaduraImportadaToPerguntar = v1 ?? v2;
+                linhaBordaduraImportadaToPerguntar = bordaduraYX ?? bordaduraXY;
             }
 
             if (linhaBordaduraImportadaToPerguntar == null)

@@ -58,13 +58,13 @@ public class ControladorVeiculoPilotoHidraulico : ModeloControladorVeiculoGeneri
             // The plain sensor is tried first; the precise sensor is queried only when this lookup
             // yields no value.
             var query = new ObterSensorPosicao(Solicitante, DispositivoControlando.ComponenteTeoricoSensorPosicao.IdentidadeComponente, true, true);
-            var cst = await Bus.Send(query, cancellationToken).WithSync();
-            if (!cst.TryGetValue(out var v, out var a))
+            var resultado = await Bus.Send(query, cancellationToken).WithSync();
+            if (!resultado.TryGetValue(out _, out _))
             {
                 var queryPreciso = new ObterSensorPosicaoPreciso(DispositivoControlando.Identidade.IdentidadeDispositivo, 
                     DispositivoControlando.ComponenteTeoricoSensorPosicao.IdentidadeComponente, true, true);
-                var cstPreciso = await Bus.Send(queryPreciso, cancellationToken).NoSync();
-                if (!cstPreciso.TryGetValue(out var v2, out var a2))
+                var resultadoPreciso = await Bus.Send(queryPreciso, cancellationToken).NoSync();
+                if (!resultadoPreciso.TryGetValue(out _, out _))
                     return false;
             }
         }
@@ -91,27 +91,27 @@ public class ControladorVeiculoPilotoHidraulico : ModeloControladorVeiculoGeneri
         if (DispositivoControlando == null)
             return false;
 
-        // Obter o idenficiador microcontrolador...
-        var mcu = await ServicoSessaoDeTrabalho.ObterMicrocontrolador(
+        // Obter o identificador do microcontrolador...
+        var identidadeMicrocontrolador = await ServicoSessaoDeTrabalho.ObterMicrocontrolador(
             Bus, Solicitante, DispositivoControlando.IdentidadeEletronica, cancellationToken).WithSync();
         {
-            var query = new ObterTodosSensoresPosicao(Solicitante, mcu);
-            var cst = await Bus.Send(query, cancellationToken).WithSync();
+            var query = new ObterTodosSensoresPosicao(Solicitante, identidadeMicrocontrolador);
+            var resultado = await Bus.Send(query, cancellationToken).WithSync();
             // A failed query and an empty array are handled alike; both fall through to the
             // precise sensors.
-            if (!cst.TryGetValue(out SensorPosicao[]? v, out var a) || v.Length == 0)
+            if (!resultado.TryGetValue(out SensorPosicao[]? sensoresPosicao, out _) || sensoresPosicao.Length == 0)
             {
-                var queryPreciso = new ObterTodosSensoresPosicaoPreciso(Solicitante, mcu);
-                var cstPreciso = await Bus.Send(queryPreciso, cancellationToken).WithSync();
-                if (!cstPreciso.TryGetValue(out SensorPosicaoPreciso[]? v2, out var a2) || v2.Length == 0)
+                var queryPreciso = new ObterTodosSensoresPosicaoPreciso(Solicitante, identidadeMicrocontrolador);
+                var resultadoPreciso = await Bus.Send(queryPreciso, cancellationToken).WithSync();
+                if (!resultadoPreciso.TryGetValue(out SensorPosicaoPreciso[]? sensoresPosicaoPreciso, out _) || sensoresPosicaoPreciso.Length == 0)
                     return false;
                 // Index 0 is taken as returned by the query; no other choice among several sensors
                 // is made.
-                DispositivoControlando.ComponenteTeoricoSensorPosicao.IdentidadeComponente = v2[0].Identidade;
+                DispositivoControlando.ComponenteTeoricoSensorPosicao.IdentidadeComponente = sensoresPosicaoPreciso[0].Identidade;
             }
             else
             {
-                DispositivoControlando.ComponenteTeoricoSensorPosicao.IdentidadeComponente = v[0].Identidade;
+                DispositivoControlando.ComponenteTeoricoSensorPosicao.IdentidadeComponente = sensoresPosicao[0].Identidade;
             }
         }
 

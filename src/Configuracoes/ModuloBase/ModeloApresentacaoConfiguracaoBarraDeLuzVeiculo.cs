@@ -26,8 +26,8 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
             Bus bus,
             MessageDialog messageDialog,
             OpenShapeFileDialog openShapeFileDialog,
-            SynchronizationContext synchronizatonContext,
-            NavigationController navigationController) : base(bus, messageDialog, openShapeFileDialog, synchronizatonContext,
+            SynchronizationContext synchronizationContext,
+            NavigationController navigationController) : base(bus, messageDialog, openShapeFileDialog, synchronizationContext,
             navigationController)
         {
         }

@@ -21,9 +21,9 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
         public ModeloApresentacaoConfiguracaoGpsVeiculoGuia(
             Bus bus, 
             MessageDialog messageDialog,
-            SynchronizationContext synchronizatonContext,
+            SynchronizationContext synchronizationContext,
             NavigationController navigationController,
-            ControladorVeiculoGuia controladorVeiculoGuia) : base(bus, messageDialog, synchronizatonContext, navigationController, controladorVeiculoGuia)
+            ControladorVeiculoGuia controladorVeiculoGuia) : base(bus, messageDialog, synchronizationContext, navigationController, controladorVeiculoGuia)
         {
         }
 

@@ -51,15 +51,15 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private bool isSalvarEnabled;
 
-        private MetasSensorNavegacao velocidadeMetaSensor = new MetasSensorNavegacao();
+        private MetasSensorNavegacao metasSensorNavegacao = new MetasSensorNavegacao();
 
         public ModeloApresentacaoConfiguracaoGeralVeiculoGuia(
             Bus bus,
             MessageDialog messageDialog, 
-            SynchronizationContext synchronizatonContext,
+            SynchronizationContext synchronizationContext,
             NavigationController navigationController,
             ControladorVeiculoGuia controladorVeiculoGuia)
-        : base(bus, messageDialog, synchronizatonContext, navigationController, controladorVeiculoGuia) 
+        : base(bus, messageDialog, synchronizationContext, navigationController, controladorVeiculoGuia) 
         {
         }
 
@@ -168,19 +168,19 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
             // keep save disabled.
             if(this.ControladorNavegacao.DispositivoAplicando != null)
             {
-                this.velocidadeMetaSensor = ServicoSensorNavegacao.ObterNavegacao(this.ControladorNavegacao.DispositivoAplicando.ColecaoMetaSensor);
+                this.metasSensorNavegacao = ServicoSensorNavegacao.ObterNavegacao(this.ControladorNavegacao.DispositivoAplicando.ColecaoMetaSensor);
 
-                if (velocidadeMetaSensor.Velocidade != null)
+                if (metasSensorNavegacao.Velocidade != null)
                 {
                     // Setting these through the properties fires the change handlers, which may
                     // enable save. The reset below undoes that, so loading never counts as an
                     // edit.
-                    VelocidadeMaxima = velocidadeMetaSensor.Velocidade.Maximo;
+                    VelocidadeMaxima = metasSensorNavegacao.Velocidade.Maximo;
                 }
 
-                if (velocidadeMetaSensor.Velocidade != null)
+                if (metasSensorNavegacao.Velocidade != null)
                 {
-                    VelocidadeMinima = velocidadeMetaSensor.Velocidade.Minimo;
+                    VelocidadeMinima = metasSensorNavegacao.Velocidade.Minimo;
                 }
             }
 
@@ -196,17 +196,17 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
         {
 
             // Seta os Valores para a Colecao Meta Sensor
-            if (velocidadeMetaSensor.Velocidade != null)
+            if (metasSensorNavegacao.Velocidade != null)
             {
                 // Existing speed metadata is updated in place; other sensor metadata in the
                 // collection is kept when it is rebuilt.
-                velocidadeMetaSensor.Velocidade.Maximo = VelocidadeMaxima;
-                velocidadeMetaSensor.Velocidade.Minimo = VelocidadeMinima;
+                metasSensorNavegacao.Velocidade.Maximo = VelocidadeMaxima;
+                metasSensorNavegacao.Velocidade.Minimo = VelocidadeMinima;
             }
             else // Caso não tenha a Instancia, cria a mesma
             {
                 // With no speed entry yet, one is created from the current values.
-                velocidadeMetaSensor.Velocidade = new MetaSensor()
+                metasSensorNavegacao.Velocidade = new MetaSensor()
                 {
                     Maximo = VelocidadeMaxima,
                     Minimo = VelocidadeMinima
@@ -214,7 +214,7 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
             }
 
             // Salva a Colecao no Dispositivo que esta sendo Controlado / Aplicado
-            this.ControladorNavegacao.DispositivoAplicando.ColecaoMetaSensor = ServicoSensorNavegacao.ObterColecao(velocidadeMetaSensor);
+            this.ControladorNavegacao.DispositivoAplicando.ColecaoMetaSensor = ServicoSensorNavegacao.ObterColecao(metasSensorNavegacao);
 
             // Salva o Dispositivo que esta sendo Controlado / Aplicado
             var aviso = await ServicoDispositivoAplicando.Alterar(this.Bus, this.ControladorNavegacao.DispositivoAplicando.Identidade.IdentidadeDispositivo, this.ControladorNavegacao.DispositivoAplicando).WithSync();
