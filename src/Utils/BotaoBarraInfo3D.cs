@@ -23,7 +23,7 @@ namespace Solribex.Maquina.Controladores.ControladorNavegacao.ModeloApresentacao
             IconSvgGeometry = iconSvgGeometry;
             Text = text;
             // Reentrant clicks while the action is still running are ignored, so the action never
-            // runs twice at once; the meaning of the final true is not shown here.
+            // runs twice at once.
             Command = new SynchronizedCommand(commandAction, SynchronizationBehavior.Ignore, true);
             TextMargin = textMargin;
             TextFontSize = textFontSize;
