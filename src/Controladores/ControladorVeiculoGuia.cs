@@ -284,18 +284,8 @@ public class ControladorVeiculoGuia
             }
 
             // Reading happens before the streams are disposed. Every exit path below disposes both
-            // streams, so any new return has to do the same; a failed read disposes them too.
-            ShapeMap shapeMap;
-            try
-            {
-                shapeMap = dadosShapefile.ReadShapeFile(dadosDbf);
-            }
-            catch
-            {
-                await dadosShapefile.DisposeAsync().WithSync();
-                await dadosDbf.DisposeAsync().WithSync();
-                throw;
-            }
+            // streams, so any new return has to do the same; LerShapeMap disposes them on a failed read.
+            var shapeMap = await LerShapeMap(dadosShapefile, dadosDbf).WithSync();
             var polylineShapes = shapeMap.Shapes.OfType<PolyLineShape>()
                 .ToList();
             if (polylineShapes.Count == 0)
@@ -503,17 +493,7 @@ public class ControladorVeiculoGuia
                 }
             }
 
-            ShapeMap shapeMap;
-            try
-            {
-                shapeMap = dadosShapefile.ReadShapeFile(dadosDbf);
-            }
-            catch
-            {
-                await dadosShapefile.DisposeAsync().WithSync();
-                await dadosDbf.DisposeAsync().WithSync();
-                throw;
-            }
+            var shapeMap = await LerShapeMap(dadosShapefile, dadosDbf).WithSync();
 
             var polygonShapes = shapeMap.Shapes.OfType<PolygonShape>()
                 .ToList();
@@ -658,6 +638,23 @@ public class ControladorVeiculoGuia
     }
 
     #endregion
+
+    /// <summary>
+    /// Reads the shapefile; a failed read disposes both streams before the error goes on.
+    /// </summary>
+    private static async Task<ShapeMap> LerShapeMap(Stream dadosShapefile, Stream dadosDbf)
+    {
+        try
+        {
+            return dadosShapefile.ReadShapeFile(dadosDbf);
+        }
+        catch
+        {
+            await dadosShapefile.DisposeAsync().WithSync();
+            await dadosDbf.DisposeAsync().WithSync();
+            throw;
+        }
+    }
 
     private Task FuncaoComandoImportarLinhas(GeoPolyLine2D [] lines)
     {
